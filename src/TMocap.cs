@@ -516,3 +516,12 @@ public class TMocap : MonoBehaviour{
 	}
 	
 }
+
+public struct BvhJoint
+{
+	public string name;
+	public float offx, offy, offz;
+	public int numchannels;
+	public int[] channels;
+	public int inode;
+}

@@ -2491,7 +2491,7 @@ public class tvmlengine : MonoBehaviour {
 				string Track = track.cval;
 				Parameter type   = getParameter( doit, "type" );
 				string Type = type.cval;
-				Parameter transition = getParameter( doit, "TRANSITION" );
+				Parameter transition = getParameter( doit, "transition" );
 				string Transition = transition.cval;
 				Parameter adjx   = getParameter( doit, "adjx" );
 				float ADJX = adjx.fval;

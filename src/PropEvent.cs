@@ -1,0 +1,12 @@
+/// <summary>
+/// A prop's attached URL, set by prop attachurl.
+/// </summary>
+public class PropEvent
+{
+	public string objname;
+	public string url;
+}
+
+public class SetTextAtrribute
+{
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Collects error messages, each naming the script line that was playing when it was logged.
+/// </summary>
+public static class TError
+{
+	static string[] tvmldata;
+	static int playrow = -1;
+	static List<string> errors = new List<string>();
+
+	public static void SetTVMLData(string[] data)
+	{
+		tvmldata = data;
+	}
+
+	public static void SetPlayRow(int row)
+	{
+		playrow = row;
+	}
+
+	public static void Log(string message)
+	{
+		Add(message);
+	}
+
+	public static void Log(GameObject obj, string message)
+	{
+		Add((obj != null ? obj.name + ": " : "") + message);
+	}
+
+	public static void Log(GameObject obj, string message, Exception e)
+	{
+		Add((obj != null ? obj.name + ": " : "") + message + (e != null ? " (" + e.Message + ")" : ""));
+	}
+
+	/// <summary>
+	/// Every message since ResetError, one a line.
+	/// </summary>
+	public static string GetError()
+	{
+		lock(errors){
+			return string.Join("\n", errors);
+		}
+	}
+
+	public static void ResetError()
+	{
+		lock(errors){
+			errors.Clear();
+		}
+	}
+
+	static void Add(string message)
+	{
+		string[] data = tvmldata;
+		int row = playrow;
+		// Rows are 0-based in the engine; the message counts lines from 1, as a user does.
+		if(data != null && row >= 0 && row < data.Length){
+			message = "line " + (row + 1) + " \"" + data[row].TrimEnd('\r') + "\": " + message;
+		}
+		lock(errors){
+			errors.Add(message);
+		}
+		Debug.LogError(message);
+	}
+}

@@ -6,7 +6,3 @@ public class PropEvent
 	public string objname;
 	public string url;
 }
-
-public class SetTextAtrribute
-{
-}

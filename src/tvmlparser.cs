@@ -211,7 +211,11 @@ public class tvmlparser : MonoBehaviour
 		}
 		Parameter[] template;
 		if(!commands.TryGetValue(eventname + "." + commandname, out template)){
-			TError.Log("Unknown command " + eventname + ": " + commandname);
+			bool knownevent = false;
+			foreach(string key in commands.Keys){
+				if(key.StartsWith(eventname + ".")){ knownevent = true; break; }
+			}
+			TError.Log(knownevent ? "Unknown command " + eventname + ": " + commandname : "Unknown event " + eventname);
 			return null;
 		}
 
@@ -297,8 +301,12 @@ public class tvmlparser : MonoBehaviour
 			}
 			sb.Append(c);
 		}
-		if(quote || i >= line.Length || line.Substring(i+1).Trim() != ""){
-			TError.Log("Cannot read the line: " + (quote ? "unclosed quote" : "the arguments do not close with \")\""));
+		if(quote || i >= line.Length){
+			TError.Log("Cannot read the line: " + (quote ? "unclosed quote" : "no closing \")\""));
+			return false;
+		}
+		if(line.Substring(i+1).Trim() != ""){
+			TError.Log("Cannot read the line: text after \")\"");
 			return false;
 		}
 		string last = sb.ToString().Trim();

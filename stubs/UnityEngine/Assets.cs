@@ -14,7 +14,7 @@ namespace UnityEngine
 {
 	public static class Resources {
 		static readonly string[] extensions = { ".prefab", ".xml", ".txt", ".bvh", ".json", ".wav", ".ogg", ".png", ".jpg", ".ogv", ".ttf" };
-		static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+		internal static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 

@@ -58,7 +58,9 @@ namespace UnityEngine
 			foreach (string l in lines) longest = Math.Max(longest, l.Length);
 			float size = fontSize > 0 ? fontSize : 16;
 			float w = 0.5f * size * longest, h = size * lines.Length;
-			Vector2 p = ScreenPoint() + pixelOffset;
+			Vector2 p = ScreenPoint();
+			p.x += pixelOffset.x;
+			p.y += pixelOffset.y;
 			int col = (int)anchor % 3, row = (int)anchor / 3;
 			float y = row == 0 ? p.y - h : row == 1 ? p.y - h / 2 : p.y;
 			return new Rect(p.x - w * col / 2, y, w, h);

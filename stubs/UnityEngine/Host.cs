@@ -83,6 +83,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			pendingDestroy.Clear();
 			movies.Clear();
+			Resources.loaded.Clear();
 			timeD = 0;
 			Time.time = 0;
 			Time.timeD = 0;
@@ -196,7 +197,6 @@ namespace UnityEngine
 
 	public class AsyncOperation : YieldInstruction {
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1; } }
 	}
 
 	// A running IEnumerator: it runs at once up to its first yield, then resumes in the frame loop.

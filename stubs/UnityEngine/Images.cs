@@ -61,12 +61,7 @@ namespace UnityEngine
 
 		internal MovieTexture(byte[] data, string name) {
 			this.name = name;
-			ReadTheora(data);
-			try {
-				if (data.Length > 4 && data[0] == 'O' && data[1] == 'g' && data[2] == 'g' && data[3] == 'S') audioClip = AudioClip.Decode(data, name);
-			} catch (Exception) {
-				audioClip = null;
-			}
+			ReadOgg(data);
 		}
 
 		public float duration { get { return m_duration; } }
@@ -96,9 +91,11 @@ namespace UnityEngine
 		}
 
 		// The duration is the granule position of the Theora stream's last page over its frame rate.
-		void ReadTheora(byte[] d) {
-			int serial = 0, shift = 0, vrev = 0;
-			bool found = false;
+		// The pages of a Vorbis stream, if any, make the movie's audio clip.
+		void ReadOgg(byte[] d) {
+			int serial = 0, shift = 0, vrev = 0, audioSerial = 0;
+			bool found = false, audio = false;
+			MemoryStream sound = new MemoryStream();
 			long last = -1;
 			double fps = 0;
 			int pos = 0;
@@ -124,7 +121,17 @@ namespace UnityEngine
 				} else if (found && ser == serial && granule != -1) {
 					last = granule;
 				}
+				if (!audio && (d[pos + 5] & 2) != 0 && body + 7 <= d.Length && d[body] == 1 && d[body + 1] == 'v' && d[body + 2] == 'o') {
+					audio = true;
+					audioSerial = ser;
+				}
+				if (audio && ser == audioSerial) sound.Write(d, pos, Math.Min(body + size, d.Length) - pos);
 				pos = body + size;
+			}
+			try {
+				if (audio) audioClip = AudioClip.Decode(sound.ToArray(), name);
+			} catch (Exception) {
+				audioClip = null;
 			}
 			if (!found || last < 0 || fps <= 0) return;
 			long frames = (last >> shift) + (last & ((1L << shift) - 1));

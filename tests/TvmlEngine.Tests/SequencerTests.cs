@@ -149,6 +149,28 @@ public class SequencerTests
 		Stage s = new Stage("sound: open(S, snd/beep.wav)\nsound: play(S, wait=yes)\nsound: play(S)\n", dir);
 		Assert.InRange(s.RunToEnd(), 0.9f, 1.4f);
 		Assert.Equal("", s.Engine.getErrorMessage());
+		TFilePath.datasearchpath = "";
+	}
+
+	[Fact]
+	public void FilePathKeepsModelNamesWithoutExtensionAndFallsBackToResources()
+	{
+		Host.Reset();
+		string dir = Directory.CreateTempSubdirectory().FullName;
+		File.WriteAllText(Path.Combine(dir, "boy.unity3d"), "");
+		File.WriteAllText(Path.Combine(dir, "boy.xml"), "");
+		TFilePath.datasearchpath = dir;
+		TFilePath f = new GameObject("f").AddComponent<TFilePath>();
+		string[] paths = { "boy", "chars\\girl.png", "http://host/a.ogg", "/data/m.ogv" };
+		string[] want = { "file://" + dir + "/boy", "chars/girl", "http://host/a.ogg", "file:///data/m.ogv" };
+		TFILE_TYPE[] types = { TFILE_TYPE.LOCALFILE, TFILE_TYPE.RESOURCE, TFILE_TYPE.URL, TFILE_TYPE.LOCALFILE };
+		for (int i = 0; i < paths.Length; i++) {
+			TFILE_TYPE type = TFILE_TYPE.ANOTHER;
+			f.FILENAME_PATH(ref paths[i], ref type);
+			Assert.Equal(want[i], paths[i]);
+			Assert.Equal(types[i], type);
+		}
+		TFilePath.datasearchpath = "";
 	}
 
 	[Fact]

@@ -101,7 +101,6 @@ public class TCharacter : MonoBehaviour
 
 	public void initialize(string name)
 	{
-		mandata.node = new Node[50];
 		tts = gameObject.GetComponent<TTS>();
 		if (tts == null) {
 			tts = gameObject.AddComponent<TTS>();

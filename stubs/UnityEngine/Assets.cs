@@ -18,8 +18,6 @@ namespace UnityEngine
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
 		// The first file at the path, with a known extension, whose kind of asset the type accepts.
 		public static Object Load(string path, Type systemTypeInstance) {
 			if (string.IsNullOrEmpty(path) || systemTypeInstance == null) return null;
@@ -61,7 +59,7 @@ namespace UnityEngine
 					t.name = name;
 					return t.LoadImage(bytes) ? t : null;
 				}
-				if (kind == typeof(MovieTexture)) return new MovieTexture(bytes, name);
+				if (kind == typeof(MovieTexture)) return new MovieTexture(name);
 				if (kind == typeof(Font)) return new Font(name);
 				return new TextAsset(bytes, name);
 			} catch (Exception e) {
@@ -81,8 +79,8 @@ namespace UnityEngine
 	//   texture=<resource path>, which becomes its material's texture.
 	//   Lines starting with # are comments. Example:
 	//     Set
-	//       Room [0 0 5] MeshRenderer{texture=Draw/clear} Animation{Walk=1.5,Wave=2}
-	//     Light Light{type=Point,range=20} TLight
+	//       Room [0 0 5] Renderer{texture=Draw/clear} Animation{Walk=1.5,Wave=2}
+	//     Light Light TLight
 	internal static class Prefab {
 		internal static GameObject Parse(string text, string assetName) {
 			GameObject root = null;
@@ -229,7 +227,6 @@ namespace UnityEngine
 		}
 
 		public string text { get { return WWW.Decode(m_bytes); } }
-		public byte[] bytes { get { return m_bytes; } }
 	}
 
 	public sealed class Font : Object {
@@ -330,7 +327,7 @@ namespace UnityEngine
 			}
 		}
 
-		public MovieTexture movie { get { return isDone && m_bytes != null ? new MovieTexture(m_bytes, FileName) : null; } }
+		public MovieTexture movie { get { return isDone && m_bytes != null ? new MovieTexture(FileName) : null; } }
 
 		public AudioClip audioClip { get { return GetAudioClip(true); } }
 

@@ -37,13 +37,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool GetData(float[] data, int offsetSamples) {
-			if (data == null || this.data.Length == 0) return false;
-			int at = offsetSamples * m_channels;
-			for (int i = 0; i < data.Length; i++) data[i] = this.data[(at + i) % this.data.Length];
-			return true;
-		}
-
 		// Reads a RIFF/WAVE (PCM, 8 or 16 bits) or an Ogg Vorbis file.
 		internal static AudioClip Decode(byte[] b, string name) {
 			if (b.Length >= 12 && Encoding.ASCII.GetString(b, 0, 4) == "RIFF" && Encoding.ASCII.GetString(b, 8, 4) == "WAVE") return ReadWav(b, name);
@@ -111,7 +104,6 @@ namespace UnityEngine
 			set { m_volume = Mathf.Clamp01(value); }
 		}
 
-		public bool loop { get; set; }
 		public bool isPlaying { get { return m_playing; } }
 
 		public float time {
@@ -153,12 +145,8 @@ namespace UnityEngine
 			m_time += dt;
 			float len = m_clip.length;
 			if (m_time < len) return;
-			if (loop && len > 0) {
-				m_time %= len;
-			} else {
-				m_playing = false;
-				m_time = 0;
-			}
+			m_playing = false;
+			m_time = 0;
 		}
 
 		internal override string Describe() {

@@ -5,11 +5,12 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	// Unity's value: GUIText.GetScreenRect reads the anchor's row and column from it.
+	public enum TextAnchor { MiddleCenter = 4 }
 
-	public enum TextAlignment { Left, Center, Right }
+	public enum TextAlignment { Center = 1 }
 
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum FontStyle { Normal }
 
 	public class GUIElement : Behaviour {
 		public virtual Rect GetScreenRect() { return new Rect(0, 0, 0, 0); }
@@ -43,11 +44,6 @@ namespace UnityEngine
 			set { m_material = value; }
 		}
 
-		public Color color {
-			get { return material.color; }
-			set { material.color = value; }
-		}
-
 		// About half the font size a character, the font size a line (16 when fontSize is 0).
 		public override Rect GetScreenRect() {
 			string t = text ?? "";
@@ -76,14 +72,6 @@ namespace UnityEngine
 		public Texture texture { get; set; }
 		public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		public Rect pixelInset { get; set; }
-
-		// The transform's scale in screen units, centred on its position, plus the pixel inset.
-		public override Rect GetScreenRect() {
-			Vector3 s = transform != null ? transform.lossyScale : Vector3.zero;
-			float w = s.x * Screen.width, h = s.y * Screen.height;
-			Vector2 p = ScreenPoint();
-			return new Rect(p.x - w / 2 + pixelInset.x, p.y - h / 2 + pixelInset.y, w + pixelInset.width, h + pixelInset.height);
-		}
 
 		internal override string Describe() {
 			return "GUITexture " + (enabled ? "enabled" : "disabled") + " texture=" + (texture != null ? texture.name : "none")

@@ -10,14 +10,13 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer }
+	public enum RuntimePlatform { IPhonePlayer, Android, LinuxPlayer }
 
 	public static class Host {
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Component> components = new List<Component>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		internal static List<Object> pendingDestroy = new List<Object>();
-		internal static List<MovieTexture> movies = new List<MovieTexture>();
 		internal static int tick;
 		static double timeD;
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
@@ -47,7 +46,6 @@ namespace UnityEngine
 			foreach (Component c in components.ToArray()) {
 				if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour) || ((Behaviour)c).enabled)) c.Tick(deltaTime);
 			}
-			foreach (MovieTexture m in movies.ToArray()) m.Tick(deltaTime);
 			ResumeCoroutines(true);
 
 			Object[] doomed = pendingDestroy.ToArray();
@@ -82,7 +80,6 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines) c.done = true;
 			coroutines.Clear();
 			pendingDestroy.Clear();
-			movies.Clear();
 			Resources.loaded.Clear();
 			timeD = 0;
 			Time.time = 0;
@@ -110,8 +107,6 @@ namespace UnityEngine
 				}
 				if (c.gameObject != null) c.gameObject.components.Remove(c);
 				components.Remove(c);
-			} else if (o is MovieTexture) {
-				movies.Remove((MovieTexture)o);
 			}
 			o.destroyed = true;
 		}
@@ -186,21 +181,17 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForEndOfFrame { }
 
-	public class AsyncOperation : YieldInstruction {
-		public bool isDone { get { return true; } }
-	}
+	public class AsyncOperation { }
 
 	// A running IEnumerator: it runs at once up to its first yield, then resumes in the frame loop.
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
 		internal string methodName;
@@ -315,7 +306,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 	}
 
@@ -323,9 +313,5 @@ namespace UnityEngine
 		static System.Random rng = new System.Random();
 
 		public static float value { get { return (float)rng.NextDouble(); } }
-
-		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-
-		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 	}
 }

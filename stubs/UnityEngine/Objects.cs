@@ -9,9 +9,9 @@ using System.Reflection;
 namespace UnityEngine
 {
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1 }
+	public enum HideFlags { HideInHierarchy = 1 }
 
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+	public enum SendMessageOptions { DontRequireReceiver = 1 }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute {
@@ -57,8 +57,6 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return base.GetHashCode(); }
 
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-
 		// Unity destroys at the end of the frame; the object stays usable until then.
 		public static void Destroy(Object obj) {
 			if (IsNull(obj)) return;
@@ -88,16 +86,6 @@ namespace UnityEngine
 			}
 			rootCopy.EnterScene();
 			return comp != null ? (Object)map[comp] : rootCopy;
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			Object copy = Instantiate(original);
-			Transform t = copy is GameObject ? ((GameObject)copy).transform : copy is Component ? ((Component)copy).transform : null;
-			if (t != null) {
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return copy;
 		}
 
 		static GameObject CopyTree(GameObject src, Transform parent, Dictionary<object, object> map) {
@@ -184,12 +172,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetActive(bool value) {
-			bool was = activeInHierarchy;
-			activeSelf_ = value;
-			if (!was && activeInHierarchy && inScene) AwakeTree();
-		}
-
 		// Puts this hierarchy (built outside the scene) into the scene, then wakes it.
 		internal void EnterScene() {
 			inScene = true;
@@ -272,21 +254,12 @@ namespace UnityEngine
 			}
 		}
 
-		public void SendMessage(string methodName) {
-			SendMessage(methodName, SendMessageOptions.RequireReceiver);
-		}
-
 		public void SendMessage(string methodName, SendMessageOptions options) {
-			bool received = false;
 			foreach (Component c in components.ToArray()) {
 				if (!(c is MonoBehaviour)) continue;
 				MethodInfo m = Host.FindMethod(c.GetType(), methodName);
 				if (m == null) continue;
-				received = true;
 				Host.Call(c, m);
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver) {
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
 	}
@@ -304,8 +277,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return gameObject_ != null ? gameObject_.GetComponent<T>() : default(T); }
-		public Component GetComponent(Type type) { return gameObject_ != null ? gameObject_.GetComponent(type) : null; }
-		public Component GetComponent(string type) { return gameObject_ != null ? gameObject_.GetComponent(type) : null; }
 		public T GetComponentInChildren<T>() { return gameObject_ != null ? gameObject_.GetComponentInChildren<T>() : default(T); }
 		public T[] GetComponentsInChildren<T>() { return gameObject_ != null ? gameObject_.GetComponentsInChildren<T>() : new T[0]; }
 
@@ -354,10 +325,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) {
 			foreach (Coroutine c in Host.coroutines) if (c.owner == this && c.methodName == methodName) c.done = true;
 		}
-
-		public void StopAllCoroutines() {
-			foreach (Coroutine c in Host.coroutines) if (c.owner == this) c.done = true;
-		}
 	}
 
 	public class Transform : Component, IEnumerable {
@@ -381,11 +348,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles {
 			get { return rotation.eulerAngles; }
 			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles {
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 lossyScale {

@@ -1,45 +1,27 @@
 // Stands in for Unity's scene components: cameras, lights, renderers with their materials, and legacy
 // animations, which hold only clip names and lengths and play against frame time.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
 namespace UnityEngine
 {
-	public enum LightType { Spot, Directional, Point }
-
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
 	public sealed class Camera : Behaviour {
 		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0);
 		public float fieldOfView { get; set; } = 60;
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 
 		internal override string Describe() {
 			return "Camera " + (enabled ? "enabled" : "disabled") + " fov=" + Host.F(fieldOfView) + " rect=" + Host.F(rect)
-				+ " background=" + Host.F(backgroundColor) + (orthographic ? " orthographic size=" + Host.F(orthographicSize) : "");
+				+ " background=" + Host.F(backgroundColor);
 		}
 	}
 
 	public sealed class Light : Behaviour {
-		public LightType type { get; set; } = LightType.Point;
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1;
-		public float range { get; set; } = 10;
-		public float spotAngle { get; set; } = 30;
-
 		internal override string Describe() {
-			return "Light " + (enabled ? "enabled" : "disabled") + " type=" + type + " color=" + Host.F(color) + " intensity=" + Host.F(intensity)
-				+ " range=" + Host.F(range) + " spotAngle=" + Host.F(spotAngle);
+			return "Light " + (enabled ? "enabled" : "disabled");
 		}
 	}
 
@@ -52,19 +34,10 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 
 		internal Material(string name) { this.name = name; }
-
-		internal Material Copy() {
-			Material m = new Material(name + " (Instance)");
-			m.color = color;
-			m.mainTexture = mainTexture;
-			return m;
-		}
 	}
 
-	// Its material is shared until `material` is read, which gives the renderer its own copy.
 	public class Renderer : Component {
 		Material m_material;
-		bool m_own;
 
 		public bool enabled { get; set; } = true;
 
@@ -73,24 +46,7 @@ namespace UnityEngine
 				if (m_material == null) m_material = new Material("Default-Material");
 				return m_material;
 			}
-			set {
-				m_material = value;
-				m_own = false;
-			}
 		}
-
-		public Material material {
-			get {
-				if (!m_own) {
-					m_material = sharedMaterial.Copy();
-					m_own = true;
-				}
-				return m_material;
-			}
-			set { sharedMaterial = value; }
-		}
-
-		internal override void Copied() { m_own = false; }
 
 		internal override string Describe() {
 			Texture t = m_material != null ? m_material.mainTexture : null;
@@ -98,33 +54,21 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class MeshRenderer : Renderer { }
-
 	public sealed class AnimationState {
 		public string name { get; internal set; }
 		public float speed { get; set; } = 1;
 		public float length { get; internal set; }
 		public float time { get; set; }
 		public bool enabled { get; set; }
-		public WrapMode wrapMode { get; set; }
-
-		public float normalizedTime {
-			get { return length > 0 ? time / length : 0; }
-			set { time = value * length; }
-		}
 
 		internal AnimationState Copy() {
 			return (AnimationState)MemberwiseClone();
 		}
 
-		// Once and Default end at the clip's end; Loop and PingPong go on; ClampForever holds the end.
+		// A clip stops at its end (or at its start when played backwards).
 		internal void Advance(float dt) {
 			time += dt * speed;
-			if (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong) {
-				if (length > 0) time = ((time % length) + length) % length;
-			} else if (wrapMode == WrapMode.ClampForever) {
-				time = Mathf.Clamp(time, 0, length);
-			} else if (time >= length || time < 0) {
+			if (time >= length || time < 0) {
 				enabled = false;
 				time = 0;
 			}
@@ -143,10 +87,6 @@ namespace UnityEngine
 		internal void AddClip(string name, float length) {
 			states.RemoveAll(s => s.name == name);
 			states.Add(new AnimationState { name = name, length = length });
-		}
-
-		public bool Play() {
-			return states.Count > 0 && Play(states[0].name);
 		}
 
 		// Stops the other clips; a clip already playing goes on without starting over.

@@ -41,29 +41,21 @@ public static class TError
 	/// </summary>
 	public static string GetError()
 	{
-		lock(errors){
-			return string.Join("\n", errors);
-		}
+		return string.Join("\n", errors);
 	}
 
 	public static void ResetError()
 	{
-		lock(errors){
-			errors.Clear();
-		}
+		errors.Clear();
 	}
 
 	static void Add(string message)
 	{
-		string[] data = tvmldata;
-		int row = playrow;
 		// Rows are 0-based in the engine; the message counts lines from 1, as a user does.
-		if(data != null && row >= 0 && row < data.Length){
-			message = "line " + (row + 1) + " \"" + data[row].TrimEnd('\r') + "\": " + message;
+		if(tvmldata != null && playrow >= 0 && playrow < tvmldata.Length){
+			message = "line " + (playrow + 1) + " \"" + tvmldata[playrow].TrimEnd('\r') + "\": " + message;
 		}
-		lock(errors){
-			errors.Add(message);
-		}
+		errors.Add(message);
 		Debug.LogError(message);
 	}
 }

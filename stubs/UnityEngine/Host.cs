@@ -18,15 +18,13 @@ namespace UnityEngine
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		internal static List<Object> pendingDestroy = new List<Object>();
 		internal static int tick;
-		static double timeD;
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
 		public static void RunFrame(float deltaTime) {
 			Time.deltaTime = deltaTime;
-			timeD += deltaTime;
-			Time.time = (float)timeD;
+			Time.timeD += deltaTime;
+			Time.time = (float)Time.timeD;
 			Time.frameCount++;
-			Time.timeD = timeD;
 
 			Component[] comps = components.ToArray();
 			foreach (Component c in comps) {
@@ -81,7 +79,6 @@ namespace UnityEngine
 			coroutines.Clear();
 			pendingDestroy.Clear();
 			Resources.loaded.Clear();
-			timeD = 0;
 			Time.time = 0;
 			Time.timeD = 0;
 			Time.deltaTime = 0;

@@ -85,7 +85,7 @@ public struct ManMove
 /// <summary>
 /// A character on a model instance, made by TCharacterDB.addCharacter.
 /// </summary>
-public class TCharacter : MonoBehaviour
+public partial class TCharacter : MonoBehaviour
 {
 	public ModelDB model;
 	public SExpressionData[] expressionNode;
@@ -99,16 +99,99 @@ public class TCharacter : MonoBehaviour
 	bool talkStatus, gazeStatus, actionStatus, openMouthStatus, turnStatus, tumbleStatus, bowStatus, expressionStatus, talkfileStatus, lookStatus;
 	bool walkStatus, stepStatus, stopStatus, sitStatus, standStatus, jumpStatus, poseStatus, sequenceposeStatus, mocapStatus, moveStatus;
 
+	Transform[] bones = new Transform[50];
+	Quaternion[] restRotation = new Quaternion[50];
+	Vector3[] restPosition = new Vector3[50];
+	Renderer[] renderers;
+
+	/// <summary>
+	/// Puts the model under a parent object named after the character, maps each joint that the
+	/// property XML's Bones name to the model's bone of that name and keeps its rest pose.
+	/// </summary>
 	public void initialize(string name)
 	{
+		GameObject parent = new GameObject(name);
+		transform.parent = parent.transform;
+		mandata.node = new Node[50];
+		if (model.bonename != null) {
+			foreach (DictionaryEntry entry in model.bonename) {
+				E_NODE node;
+				if (!System.Enum.TryParse((string)entry.Key, out node)) {
+					continue;
+				}
+				Transform bone = FindBone(transform, (string)entry.Value);
+				if (bone == null) {
+					TError.Log(gameObject, string.Format("{0}: bone {1} of joint {2} is not in the model", name, entry.Value, entry.Key));
+					continue;
+				}
+				bones[(int)node] = bone;
+				restRotation[(int)node] = bone.localRotation;
+				restPosition[(int)node] = bone.localPosition;
+			}
+		}
+		renderers = GetComponentsInChildren<Renderer>();
 		tts = gameObject.GetComponent<TTS>();
 		if (tts == null) {
 			tts = gameObject.AddComponent<TTS>();
 		}
+		if (gameObject.GetComponent<AudioSource>() == null) {
+			gameObject.AddComponent<AudioSource>();
+		}
 	}
+
+	static Transform FindBone(Transform t, string bonename)
+	{
+		if (t.name == bonename) {
+			return t;
+		}
+		foreach (Transform child in t) {
+			Transform found = FindBone(child, bonename);
+			if (found != null) {
+				return found;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The model's bone mapped to a joint; null when the model has none.
+	/// </summary>
+	public Transform getBone(E_NODE node)
+	{
+		return bones[(int)node];
+	}
+
+	/// <summary>
+	/// The motions of each part write mandata; then mandata is applied to the bones, as rotations in
+	/// degrees and offsets about the rest pose.
+	/// </summary>
+	void Update()
+	{
+		UpdateSpeech();
+		UpdateMotion();
+		UpdateWalk();
+		UpdatePose();
+		for (int i = 0; i < bones.Length; i++) {
+			if (bones[i] == null) {
+				continue;
+			}
+			Node n = mandata.node[i];
+			bones[i].localRotation = restRotation[i] * Quaternion.Euler(n.rx, n.ry, n.rz);
+			bones[i].localPosition = restPosition[i] + new Vector3(n.mx, n.my, n.mz);
+		}
+	}
+
+	partial void UpdateSpeech();
+	partial void UpdateMotion();
+	partial void UpdateWalk();
+	partial void UpdatePose();
 
 	public void delete()
 	{
+		if (tts != null) {
+			tts.stopTTS();
+			tts.closeTTS();
+		}
 	}
 
 	public void clearStatus()
@@ -178,51 +261,25 @@ public class TCharacter : MonoBehaviour
 	public bool getMoveAsync() { return moveAsync; }
 	public bool getStatusMove() { return moveStatus; }
 
-	public void Position(float x, float y, float z, float rx, float ry, float rz, float scale, string posture) { }
-	public void Visible(bool visible) { }
-	public void setActive(bool active) { }
-	public void Talk(string name, string text, float lipsync, float speed, float pitch, float intonation, float volume, float param0,
-		string paramtype, float texttype, short voiceprofile, float voicequality, float styleid, float lpause, float mpause, float spause,
-		float npause, string dicid) { }
-	public void Gaze(float rx, float ry, float rz, float speed, string type, bool skip) { }
-	public void Action(string action, float layer, string wrapmode, float speed, float degree, bool skip) { }
-	public void Shake(bool on, float degree) { }
-	public void Swing(bool on, float speed, float degree, string type) { }
-	public void OpenMouth(bool on, float degree, float speed, bool skip) { }
-	public void Turn(float d, float speed, string type, string mode, bool skip) { }
-	public void Tumble(float rx, float rz, float speed, bool skip) { }
-	public void Bow(float speed, float level, string type, bool skip) { }
-	public void Expression(string type, float degree, float speed, bool skip) { }
-	public void SetVoice(string name, string voicetype, float adjlevel, float adjlpf, bool adjLevelIsDefault, bool adjLpfIsDefault,
-		float speed, float pitch, float intonation, float volume, float param0, float param1, float param2, string paramtype,
-		float voicequality, float styleid, float lpause, float mpause, float spause, float npause, string dicid) { }
-	public void Talkfile(string filename, float lipsync) { }
-	public void Look(object target, float speed, string type, bool track, bool skip) { }
-	public void Walk(int step, float speed, float stride, float raise, float updown, float bodyswing, float armswing, float headswing,
-		float waistlevel, bool skip, bool rstride, bool rraise, bool rupdown, bool rbodyswing, bool rarmswing, bool rheadswing,
-		bool rwaistlevel) { }
-	public void Walk(float x, float y, float z, float speed, float stride, float raise, float updown, float bodyswing, float armswing,
-		float headswing, float waistlevel, bool skip, bool rstride, bool rraise, bool rupdown, bool rbodyswing, bool rarmswing,
-		bool rheadswing, bool rwaistlevel) { }
-	public void Step(float x, float y, float z, float speed, float raise, string type, float updown, float bodyswing, float armswing,
-		float headswing, float waistlevel, bool skip, bool rraise, bool rupdown, bool rbodyswing, bool rarmswing, bool rheadswing,
-		bool rwaistlevel) { }
-	public void Stop(float speed, bool skip) { }
-	public void Sit(float speed, float hiplevel, float hipposition, bool skip, bool rhiplevel, bool rhipposition) { }
-	public void Stand(float speed, bool skip) { }
-	public void Jump(float x, float y, float z, float d, float height, float speed, float spin, string mode, bool skip) { }
-	public void Pose(string pose, float speed, string type, bool skip) { }
-	public void Definepose(string pose, string joint, float rx, float ry, float rz, float mx, float my, float mz,
-		int rxPis, int ryPis, int rzPis, int mxPis, int myPis, int mzPis, bool relative) { }
-	public void Sequencepose(string sequencepose, float speed, bool skip) { }
-	public void Definesequencepose(string sequencepose, string pose, float speed, string type) { }
-	public void Mocap(TMocap db, string motion, float preresettime, float resettime, string stopmode, float yscale, float xzscale,
-		float speed, int repeat, int from, int to, bool ydiff, string jointignored, bool skip) { }
-	public void Blink(bool on, float frequency) { }
-	public void Gesture(bool on, string type, float speed, float degree) { }
-	public void MoveThrow(float vx, float vy, float vz, float v0, float ylevel, float bounce, float gravity) { }
-	public void Move(float x, float y, float z, float rx, float ry, float rz, float speed, E_CHARACTER_MOVE_TYPE type,
-		E_PARSER_PARAMETER_IS xPis, E_PARSER_PARAMETER_IS yPis, E_PARSER_PARAMETER_IS zPis, E_PARSER_PARAMETER_IS rxPis,
-		E_PARSER_PARAMETER_IS ryPis, E_PARSER_PARAMETER_IS rzPis, bool skip) { }
-	public void Autogesture(bool on, string type) { }
+	/// <summary>
+	/// Places the character's parent object.
+	/// </summary>
+	public void Position(float x, float y, float z, float rx, float ry, float rz, float scale, string posture)
+	{
+		transform.parent.position = new Vector3(x, y, z);
+		transform.parent.eulerAngles = new Vector3(rx, ry, rz);
+		transform.parent.localScale = new Vector3(scale, scale, scale);
+	}
+
+	public void Visible(bool visible)
+	{
+		foreach (Renderer r in renderers) {
+			r.enabled = visible;
+		}
+	}
+
+	public void setActive(bool active)
+	{
+		gameObject.SetActive(active);
+	}
 }

@@ -92,4 +92,25 @@ public class TMath : MonoBehaviour {
 			M[2,2]=cr*cp;
 	}
 
+
+	/// <summary>
+	/// A motion's progress t (0..1) eased by its type: "uniform" linear, "humanlike" in and out,
+	/// anything else ("servo") out.
+	/// </summary>
+	public static float Ease(string type, float t)
+	{
+		t = Mathf.Clamp01(t);
+		if (type == "uniform") {
+			return t;
+		}
+		if (type == "humanlike") {
+			return t * t * (3.0f - 2.0f * t);
+		}
+		return 1.0f - (1.0f - t) * (1.0f - t);
+	}
+
+	public static float Ease(E_CAMERA_TYPE type, float t)
+	{
+		return Ease(type == E_CAMERA_TYPE.ECT_UNIFORM ? "uniform" : type == E_CAMERA_TYPE.ECT_HUMANLIKE ? "humanlike" : "servo", t);
+	}
 }

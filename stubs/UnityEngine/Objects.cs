@@ -164,6 +164,11 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public bool activeSelf { get { return activeSelf_; } }
 
+		public void SetActive(bool value) {
+			activeSelf_ = value;
+			if (value && inScene && activeInHierarchy) AwakeTree();
+		}
+
 		public bool activeInHierarchy {
 			get {
 				if (!activeSelf_) return false;

@@ -1,4 +1,4 @@
-// Stands in for Unity's scene components: cameras, lights, renderers with their materials, and legacy
+// Stands in for Unity's scene components: cameras, lights, renderers with their materials, mesh colliders, and legacy
 // animations, which hold only clip names and lengths and play against frame time.
 using System.Collections;
 using System.Collections.Generic;
@@ -50,8 +50,14 @@ namespace UnityEngine
 
 		internal override string Describe() {
 			Texture t = m_material != null ? m_material.mainTexture : null;
-			return GetType().Name + " " + (enabled ? "enabled" : "disabled") + " texture=" + (t != null ? t.name : "none");
+			return GetType().Name + " " + (enabled ? "enabled" : "disabled") + " texture=" + (t != null ? t.name + " " + t.width + "x" + t.height : "none");
 		}
+	}
+
+	public sealed class MeshRenderer : Renderer { }
+
+	public sealed class MeshCollider : Component {
+		internal override string Describe() { return "MeshCollider"; }
 	}
 
 	public sealed class AnimationState {

@@ -85,6 +85,21 @@ public class PropTests
 	}
 
 	[Fact]
+	public void AttachedPropFollowsTheJointAndAnUnknownJointLeavesItWhereItIs()
+	{
+		Stage stage = new Stage(CharacterTests.Cast + "prop: openmodel(name=cup, filename=props/cup)\n"
+			+ "prop: attach(name=cup, target=BOB, joint=RightWrist, switch=on, y=0.05)\n"
+			+ "prop: attach(name=cup, target=BOB, joint=RightThumb, switch=on)\n"
+			+ "character: position(name=BOB, x=1, z=-2)\n", CharacterTests.Data);
+		stage.RunToEnd();
+		Vector3 hand = tvmlengine.characterdb.getCharacterByname("BOB").getBone(E_NODE.RightWrist).position;
+		Assert.Equal(hand.x, Prop("cup").transform.position.x, 3);
+		Assert.Equal(hand.y + 0.05f, Prop("cup").transform.position.y, 3);
+		Assert.Equal(-2.0f, Prop("cup").transform.position.z, 3);
+		Assert.Contains("RightThumb", stage.Engine.getErrorMessage());
+	}
+
+	[Fact]
 	public void AttachurlMakesThePropPickableWithOneUrl()
 	{
 		Stage stage = new Stage("prop: openmodel(name=cup, filename=cup)\n"

@@ -33,7 +33,25 @@ public class TMovieDB : MonoBehaviour
 		return (pos != -1) ? movieinstance[pos] : null;
 	}
 
-	public void addMovie(string name, string filename) { }
+	/// <summary>
+	/// Each movie gets an object of its own, named after it, that loads its file.
+	/// </summary>
+	public void addMovie(string name, string filename)
+	{
+		GameObject obj = new GameObject(name);
+		mname.Add(name);
+		movieinstance.Add(obj.AddComponent<TMovie>());
+		movieinstance[nummovie].initialize(filename);
+		nummovie = nummovie + 1;
+	}
 
-	public void deleteAllMovies() { }
+	public void deleteAllMovies()
+	{
+		foreach (TMovie m in movieinstance) {
+			if (m != null) { Destroy(m.gameObject); }
+		}
+		mname.Clear();
+		movieinstance.Clear();
+		nummovie = 0;
+	}
 }

@@ -168,10 +168,17 @@ public partial class TProp
 	//--------------------
 	// movie plate
 	//--------------------
-	public void OpenMoviePlate(string name, ref TMovie movie, float hsize, float vsize) { }
+	public void OpenMoviePlate(string name, ref TMovie movie, float hsize, float vsize)
+	{
+		MakePlate(name, hsize, vsize);
+		ShowOnPlate(movie.GetMovieTexture());
+	}
 
 	//--------------------
 	// webcam plate
 	//--------------------
-	public void OpenWebCamPlate(string name, float hsize, float vsize, string device) { }
+	public void OpenWebCamPlate(string name, float hsize, float vsize, string device)
+	{
+		MakePlate(name, hsize, vsize).AddComponent<TWebCamera>().initialize(device);
+	}
 }

@@ -59,7 +59,7 @@ namespace UnityEngine
 					t.name = name;
 					return t.LoadImage(bytes) ? t : null;
 				}
-				if (kind == typeof(MovieTexture)) return new MovieTexture(name);
+				if (kind == typeof(MovieTexture)) return new MovieTexture(name, bytes);
 				if (kind == typeof(Font)) return new Font(name);
 				return new TextAsset(bytes, name);
 			} catch (Exception e) {
@@ -327,7 +327,17 @@ namespace UnityEngine
 			}
 		}
 
-		public MovieTexture movie { get { return isDone && m_bytes != null ? new MovieTexture(FileName) : null; } }
+		public MovieTexture movie {
+			get {
+				if (!isDone || m_bytes == null) return null;
+				try {
+					return new MovieTexture(FileName, m_bytes);
+				} catch (Exception e) {
+					Debug.LogError("Could not read a movie from " + m_url + ": " + e.Message);
+					return null;
+				}
+			}
+		}
 
 		public AudioClip audioClip { get { return GetAudioClip(true); } }
 

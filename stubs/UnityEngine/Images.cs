@@ -1,5 +1,4 @@
-// Stands in for Unity's textures: images decoded through StbImageSharp, and a movie that holds only
-// its name (nothing is decoded or played).
+// Stands in for Unity's textures: images decoded through StbImageSharp (movies and webcams: Movies.cs).
 using System;
 using StbImageSharp;
 
@@ -50,9 +49,5 @@ namespace UnityEngine
 			}
 			return true;
 		}
-	}
-
-	public sealed class MovieTexture : Texture {
-		internal MovieTexture(string name) { this.name = name; }
 	}
 }

@@ -59,6 +59,7 @@ public class TSuper : MonoBehaviour {
 	/// <param name="ktext">テロップ文字列</param>
 	public void SuperOn(float kx, float ky, string ktext) {
 		guiText.text = ktext;
+		guiText.enabled = true;
         float px, py;
 		ConvertXY(kx, ky, out px, out py);
 		guiText.pixelOffset = new Vector2(px, py);

@@ -6,9 +6,9 @@ using System.Text.RegularExpressions;
 namespace UnityEngine
 {
 	// Unity's value: GUIText.GetScreenRect reads the anchor's row and column from it.
-	public enum TextAnchor { MiddleCenter = 4 }
+	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleCenter = 4 }
 
-	public enum TextAlignment { Center = 1 }
+	public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
 
 	public enum FontStyle { Normal }
 
@@ -64,7 +64,8 @@ namespace UnityEngine
 
 		internal override string Describe() {
 			string t = text == null ? "" : text.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "").Replace("\"", "\\\"");
-			return "GUIText " + (enabled ? "enabled" : "disabled") + " text=\"" + t + "\" fontSize=" + fontSize + " pixelOffset=" + Host.F(pixelOffset);
+			return "GUIText " + (enabled ? "enabled" : "disabled") + " text=\"" + t + "\" fontSize=" + fontSize + " pixelOffset=" + Host.F(pixelOffset)
+				+ " anchor=" + anchor + " color=" + Host.F(material.color);
 		}
 	}
 

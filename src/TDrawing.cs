@@ -163,7 +163,8 @@ public class TDrawing
 	public void Fade(string transparent, float speed, bool skip)
 	{
 		fromAlpha = alpha;
-		toAlpha = Mathf.Clamp01(1.0f - DrawingAccessories.GetLength((transparent ?? "").Trim().TrimEnd('%') + "%", 1.0f, 1.0f));
+		float percent = DrawingAccessories.GetLength((transparent ?? "").Replace("%", ""), 100.0f, 100.0f);
+		toAlpha = Mathf.Clamp01(1.0f - percent / 100.0f);
 		fadeTime = 0;
 		fadeDuration = 1.0f / (speed > 0 ? speed : 1.0f);
 		fadeStatus = !skip;

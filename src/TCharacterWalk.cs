@@ -289,7 +289,7 @@ public partial class TCharacter
 		Leg((int)E_NODE.RightHip, right - hip);
 	}
 
-	// Two-bone reach from the hip joint to the ankle, the knee forward and the foot flat.
+	// Two-bone reach from the hip joint to the ankle: the knee bends forward, the foot kept about flat.
 	void Leg(int j, Vector3 v)
 	{
 		float u = Own("length_legUpper"), l = Own("length_legLower");
@@ -298,13 +298,14 @@ public partial class TCharacter
 		}
 		v.y -= u + l;
 		float d = Mathf.Clamp(v.magnitude, Mathf.Abs(u - l) + 0.001f, u + l);
-		float c = (float)System.Math.Asin(Mathf.Clamp(v.x / d, -1, 1)) * RAD2DEG;
-		float phi = (float)System.Math.Atan2(v.z, -v.y) * RAD2DEG;
-		float alpha = Mathf.Acos(Mathf.Clamp((u * u + d * d - l * l) / (2 * u * d), -1, 1)) * RAD2DEG;
-		float beta = Mathf.Acos(Mathf.Clamp((l * l + d * d - u * u) / (2 * l * d), -1, 1)) * RAD2DEG;
-		SetJoint(j, -(phi + alpha), c);
-		SetJoint(j + 1, alpha + beta, 0);
-		SetJoint(j + 2, phi - beta, -c);
+		float k = Mathf.Acos(Mathf.Clamp((d * d - u * u - l * l) / (2 * u * l), -1, 1));
+		float m = u + l * Mathf.Cos(k);
+		float c = (float)System.Math.Asin(Mathf.Clamp(v.x / m, -1, 1));
+		float wy = -m * Mathf.Cos(c), wz = -l * Mathf.Sin(k);
+		float a = (float)System.Math.Atan2(wy * v.z - wz * v.y, wy * v.y + wz * v.z) * RAD2DEG;
+		SetJoint(j, a, c * RAD2DEG);
+		SetJoint(j + 1, k * RAD2DEG, 0);
+		SetJoint(j + 2, -a - k * RAD2DEG, -c * RAD2DEG);
 	}
 
 	void SetJoint(int j, float rx, float rz)

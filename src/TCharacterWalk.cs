@@ -120,6 +120,7 @@ public partial class TCharacter
 		return v == null ? 0.0f : (float)v;
 	}
 
+	// An r... flag is true when the script left the value out (the dispatcher's pis != 0): the character's own stands.
 	void Gait(float raise, float updown, float bodyswing, float armswing, float headswing, float waistlevel, bool rraise, bool rupdown,
 		bool rbodyswing, bool rarmswing, bool rheadswing, bool rwaistlevel)
 	{

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 
@@ -47,8 +48,15 @@ public class TCameraDB : MonoBehaviour
 			foreach (GameObject cobj in cameraobject) {
 				cobj.GetComponent<Camera>().rect = new Rect(X, Y, Width, Height);
 			}
-			CameraRectIsChanged = false;
+			StartCoroutine(ClearRectIsChanged());
 		}
+	}
+
+	// Cleared at the end of the frame, so that the captions' Update sees the change too.
+	IEnumerator ClearRectIsChanged()
+	{
+		yield return new WaitForEndOfFrame();
+		CameraRectIsChanged = false;
 	}
 
 	public void deleteAllCameras()

@@ -136,6 +136,7 @@ public class TMocap : MonoBehaviour{
 		
 		//-------fill in header
 		string boveFilePath =  Application.dataPath + "/Resources/"+filename;
+		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { boveFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
 		string Bove;
 		if (System.IO.File.Exists(boveFilePath)) {
 			Bove = System.IO.File.ReadAllText(boveFilePath);//　bovファイル読み込み
@@ -187,6 +188,7 @@ public class TMocap : MonoBehaviour{
 	public int addData(int id, string filename)
 	{
 		string boveFilePath =  Application.dataPath + "/Resources/"+filename;
+		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { boveFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
 		string Bove;
 		if (System.IO.File.Exists(boveFilePath)) {
 			Bove = System.IO.File.ReadAllText(boveFilePath);//　bovファイル読み込み

@@ -73,6 +73,27 @@ public class PoseTests
 	}
 
 	[Fact]
+	public void MocapBlendsInOverPreresettimeAndWithStopmodeResetGoesBackToRest()
+	{
+		Stage s = new Stage(CharacterTests.Cast + Open +
+			"character: definepose(name=BOB, pose=p1, joint=RightShoulder, rz=40)\n" +
+			"character: pose(name=BOB, pose=p1, speed=10, wait=yes)\n" +
+			"character: mocap(name=BOB, motion=m1, preresettime=0.5, resettime=0.5, stopmode=reset, wait=yes)\n", CharacterTests.Data);
+		s.Run(0.8f);
+		Assert.InRange(Joint(E_NODE.RightShoulder).rz, 5f, 35f);
+		float lowest = 0, t = 0.8f;
+		while (s.Engine.getStatusPlay()) {
+			Host.RunFrame(Stage.Step);
+			t += Stage.Step;
+			lowest = Math.Min(lowest, Joint(E_NODE.RightShoulder).rz);
+		}
+		Assert.Equal(-60f, lowest, 3);
+		Assert.InRange(t, 1.9f, 2.1f);
+		Assert.Equal(0f, Joint(E_NODE.RightShoulder).rz, 3);
+		Assert.Equal(0f, Joint(E_NODE.Hips).mx, 3);
+	}
+
+	[Fact]
 	public void GetMotiondataBlendsFramesButNotJumpsOver179DegreesAndHoldsTheLastFramePastTo()
 	{
 		Stage s = new Stage(Open, CharacterTests.Data);

@@ -54,21 +54,29 @@ namespace UnityEngine
 		}
 	}
 
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
 	public sealed class AnimationState {
 		public string name { get; internal set; }
 		public float speed { get; set; } = 1;
 		public float length { get; internal set; }
 		public float time { get; set; }
 		public bool enabled { get; set; }
+		public WrapMode wrapMode { get; set; } = WrapMode.Once;
+		public int layer { get; set; }
+		public float weight { get; set; } = 1;
 
 		internal AnimationState Copy() {
 			return (AnimationState)MemberwiseClone();
 		}
 
-		// A clip stops at its end (or at its start when played backwards).
+		// A clip played once stops at its end (or at its start when played backwards); clamped it holds
+		// its last frame; looped or ping-ponged it goes on.
 		internal void Advance(float dt) {
 			time += dt * speed;
-			if (time >= length || time < 0) {
+			if (wrapMode == WrapMode.ClampForever) {
+				time = Mathf.Clamp(time, 0, length);
+			} else if (wrapMode == WrapMode.Once && (time >= length || time < 0)) {
 				enabled = false;
 				time = 0;
 			}
@@ -89,12 +97,12 @@ namespace UnityEngine
 			states.Add(new AnimationState { name = name, length = length });
 		}
 
-		// Stops the other clips; a clip already playing goes on without starting over.
+		// Stops the other clips of its layer; a clip already playing goes on without starting over.
 		public bool Play(string animation) {
 			AnimationState state = this[animation];
 			if (state == null) return false;
 			foreach (AnimationState s in states) {
-				if (s != state && s.enabled) {
+				if (s != state && s.enabled && s.layer == state.layer) {
 					s.enabled = false;
 					s.time = 0;
 				}

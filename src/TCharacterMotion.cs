@@ -322,7 +322,7 @@ public partial class TCharacter
 		}
 		Animation anim = GetComponent<Animation>();
 		if (anim == null || anim[clip] == null) {
-			TError.Log(gameObject, string.Format("action {0}: the model has no clip {1}", action, clip));
+			TError.Log(transform.parent.gameObject, string.Format("action {0}: the model has no clip {1}", action, clip));
 			return;
 		}
 		AnimationState state = anim[clip];

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -67,10 +68,16 @@ public class MotionTests
 	[Fact]
 	public void ShakeSwingAndGestureMoveBonesWhileOnAndRestWhenOff()
 	{
-		Stage s = new Stage(Cast + "character: shake(name=BOB, switch=on)\ncharacter: swing(name=BOB, switch=on)\n"
+		Stage s = new Stage(Cast + "character: casting(name=ANN, model=bob)\ncharacter: autogesture(name=ANN)\n"
+			+ "character: shake(name=BOB, switch=on)\ncharacter: swing(name=BOB, switch=on)\n"
 			+ "character: gesture(name=BOB, switch=on)\ndirect: wait(time=3)\ncharacter: shake(name=BOB, switch=off)\n"
 			+ "character: swing(name=BOB, switch=off)\ncharacter: gesture(name=BOB, switch=off)\n", Data);
-		s.Run(0.6f);
+		s.Run(0.7f);
+		Assert.Equal(0.0f, Joint("ANN", E_NODE.RightElbow).ry);
+		// Talking, as the speech part marks it.
+		typeof(TCharacter).GetField("talkStatus", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Character("ANN"), true);
+		s.Run(0.5f);
+		Assert.NotEqual(0.0f, Joint("ANN", E_NODE.RightElbow).ry);
 		Assert.NotEqual(0.0f, Joint("BOB", E_NODE.Head).ry);
 		Assert.NotEqual(0.0f, Joint("BOB", E_NODE.Spine).rz);
 		Assert.NotEqual(0.0f, Joint("BOB", E_NODE.RightElbow).ry);

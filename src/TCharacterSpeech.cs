@@ -125,7 +125,8 @@ public partial class TCharacter
 	}
 
 	/// <summary>
-	/// While on, the eyes close and open again every frequency seconds.
+	/// While on, the eyes close and open again every frequency seconds: the XML's blink bones, or
+	/// its closed-eyes blend shape on a blend-shape model.
 	/// </summary>
 	public void Blink(bool on, float frequency)
 	{
@@ -137,6 +138,10 @@ public partial class TCharacter
 		}
 	}
 
+	/// <summary>
+	/// The mouth opens by the larger of openmouth and lip sync: the jaw by the Bobmary lipsync_jaw
+	/// angle up to its limit, or on a blend-shape model the blend shape named lipsync.
+	/// </summary>
 	partial void UpdateSpeech()
 	{
 		float lipsync = 0.0f;
@@ -181,7 +186,16 @@ public partial class TCharacter
 			return;
 		}
 		float open = System.Math.Max(mouthDegree * (float)model.bobmaryparam["openmouth_degree"], lipsync);
-		mandata.node[(int)E_NODE.Jaw].rx = System.Math.Min(open * (float)model.bobmaryparam["lipsync_jaw"], (float)model.bobmaryparam["lipsync_jaw_limit"]);
+		SkinnedMeshRenderer shapes = model.blend_shape ? GetComponentInChildren<SkinnedMeshRenderer>() : null;
+		if (shapes == null) {
+			mandata.node[(int)E_NODE.Jaw].rx = System.Math.Min(open * (float)model.bobmaryparam["lipsync_jaw"], (float)model.bobmaryparam["lipsync_jaw_limit"]);
+			return;
+		}
+		int mouth = model.blendShapesName.IndexOf("lipsync");
+		if (mouth >= 0) {
+			shapes.SetBlendShapeWeight((int)model.blendShapesIndex[mouth], 100.0f * System.Math.Min(open, 1.0f));
+		}
+		shapes.SetBlendShapeWeight(model.IndexOfClosedEyesBlendShape, 100.0f * eyesClosed);
 	}
 
 	/// <summary>

@@ -54,6 +54,21 @@ namespace UnityEngine
 		}
 	}
 
+	// Keeps the blend-shape weights (0..100) by index; the mesh itself is not kept.
+	public sealed class SkinnedMeshRenderer : Renderer {
+		SortedDictionary<int, float> m_weights = new SortedDictionary<int, float>();
+
+		public void SetBlendShapeWeight(int index, float value) { m_weights[index] = value; }
+
+		internal override void Copied() { m_weights = new SortedDictionary<int, float>(m_weights); }
+
+		internal override string Describe() {
+			StringBuilder s = new StringBuilder(base.Describe());
+			foreach (KeyValuePair<int, float> w in m_weights) s.Append(" blendshape" + w.Key + "=" + Host.F(w.Value));
+			return s.ToString();
+		}
+	}
+
 	public sealed class AnimationState {
 		public string name { get; internal set; }
 		public float speed { get; set; } = 1;

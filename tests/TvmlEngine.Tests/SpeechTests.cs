@@ -119,6 +119,21 @@ public class SpeechTests
 	}
 
 	[Fact]
+	public void ABlendShapeModelOpensTheMouthAndClosesTheEyesByItsBlendShapes()
+	{
+		Stage s = new Stage("character: openmodel(model=face, filename=face)\ncharacter: casting(name=F, model=face)\n"
+			+ "character: openmouth(name=F, switch=on, wait=yes)\ncharacter: blink(name=F, switch=on, frequency=0.5)\n", CharacterTests.Data + "/speech");
+		s.RunToEnd();
+		Assert.Contains("SkinnedMeshRenderer enabled texture=none blendshape3=60.00", Host.DumpScene());
+		bool closed = false;
+		for (int i = 0; i < 30; i++) {
+			Host.RunFrame(Stage.Step);
+			closed |= Host.DumpScene().Contains("blendshape5=100.00");
+		}
+		Assert.True(closed);
+	}
+
+	[Fact]
 	public void ADefaultTalkSpeedTakesTheSetvoiceSpeedAndAGivenOneDoesNot()
 	{
 		Stage s = new Stage(CharacterTests.Cast + "character: setvoice(name=BOB, voicetype=espeak:en, speed=2)\n"

@@ -92,7 +92,10 @@ public class CharacterTests
 		try {
 			Stage s = new Stage("character: openmodel(model=r, filename=TestBob)\ncharacter: casting(name=R, model=r)\n"
 				+ "character: openmodel(model=h, filename=http://127.0.0.1:" + port + "/bob)\ncharacter: casting(name=H, model=h)\n");
-			s.RunToEnd();
+			for (int i = 0; i < 3000 && s.Engine.getStatusPlay(); i++) {
+				Host.RunFrame(Stage.Step);
+				Thread.Sleep(1);
+			}
 			Assert.Equal("head", Character("R").getBone(E_NODE.Head).name);
 			Assert.Equal("head", Character("H").getBone(E_NODE.Head).name);
 		} finally {

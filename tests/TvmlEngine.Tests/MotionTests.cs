@@ -69,13 +69,13 @@ public class MotionTests
 	public void ShakeSwingAndGestureMoveBonesWhileOnAndRestWhenOff()
 	{
 		Stage s = new Stage(Cast + "character: casting(name=ANN, model=bob)\ncharacter: autogesture(name=ANN)\n"
+			+ "character: setvoice(name=ANN, voicetype=espeak:en)\n"
 			+ "character: shake(name=BOB, switch=on)\ncharacter: swing(name=BOB, switch=on)\n"
 			+ "character: gesture(name=BOB, switch=on)\ndirect: wait(time=3)\ncharacter: shake(name=BOB, switch=off)\n"
 			+ "character: swing(name=BOB, switch=off)\ncharacter: gesture(name=BOB, switch=off)\n", Data);
 		s.Run(0.7f);
 		Assert.Equal(0.0f, Joint("ANN", E_NODE.RightElbow).ry);
-		// Talking, as the speech part marks it.
-		typeof(TCharacter).GetField("talkStatus", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Character("ANN"), true);
+		Character("ANN").Talk("", "Talking for a while, with gestures", 1, 1, 1, 1, 1, 0, "", 0, 0, 0, 0, 0, 0, 0, 0, "");
 		s.Run(0.5f);
 		Assert.NotEqual(0.0f, Joint("ANN", E_NODE.RightElbow).ry);
 		Assert.NotEqual(0.0f, Joint("BOB", E_NODE.Head).ry);

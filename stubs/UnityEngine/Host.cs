@@ -142,6 +142,7 @@ namespace UnityEngine
 
 		public static string DumpScene() {
 			StringBuilder sb = new StringBuilder();
+			sb.Append("ambient=").Append(F(RenderSettings.ambientLight)).Append('\n');
 			foreach (GameObject g in objects) if (g.transform.parent == null) Dump(sb, g, "");
 			return sb.ToString();
 		}

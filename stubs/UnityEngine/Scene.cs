@@ -19,9 +19,18 @@ namespace UnityEngine
 		}
 	}
 
+	public enum LightType { Spot, Directional, Point }
+
 	public sealed class Light : Behaviour {
+		public LightType type { get; set; } = LightType.Point;
+		public Color color { get; set; } = Color.white;
+		public float intensity { get; set; } = 1;
+		public float range { get; set; } = 10;
+		public float spotAngle { get; set; } = 30;
+
 		internal override string Describe() {
-			return "Light " + (enabled ? "enabled" : "disabled");
+			return "Light " + (enabled ? "enabled" : "disabled") + " type=" + type + " color=" + Host.F(color)
+				+ " intensity=" + Host.F(intensity) + " range=" + Host.F(range) + " spotAngle=" + Host.F(spotAngle);
 		}
 	}
 

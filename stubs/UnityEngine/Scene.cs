@@ -12,10 +12,15 @@ namespace UnityEngine
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
+		public bool orthographic { get; set; }
+		public float orthographicSize { get; set; } = 5;
+		public float nearClipPlane { get; set; } = 0.3f;
+		public float farClipPlane { get; set; } = 1000;
 
 		internal override string Describe() {
 			return "Camera " + (enabled ? "enabled" : "disabled") + " fov=" + Host.F(fieldOfView) + " rect=" + Host.F(rect)
-				+ " background=" + Host.F(backgroundColor);
+				+ " background=" + Host.F(backgroundColor) + (orthographic ? " orthographic size=" + Host.F(orthographicSize) : " perspective")
+				+ " clip=" + Host.F(nearClipPlane) + ".." + Host.F(farClipPlane);
 		}
 	}
 

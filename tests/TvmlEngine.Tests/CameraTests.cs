@@ -1,0 +1,93 @@
+using UnityEngine;
+using Xunit;
+
+public class CameraTests
+{
+	const string Place = "camera: position(name=C1, x=0, y=1.5, z=4, ry=180)\ncamera: switch(name=C1)\n";
+
+	static Transform Cam()
+	{
+		return tvmlengine.cameradb.getCameraByname("C1").transform;
+	}
+
+	static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.True((expected - actual).magnitude < 0.02f, "expected " + expected.x + "," + expected.y + "," + expected.z
+			+ " got " + actual.x + "," + actual.y + "," + actual.z);
+	}
+
+	[Fact]
+	public void AMoveKeepsTheValuesNotGivenAndTheLineWaitsForIt()
+	{
+		Stage stage = new Stage(Place + "camera: move(name=C1, x=1, speed=2, wait=yes)\ncamera: move(name=C1, vangle=30, wait=yes)\n");
+		float t = stage.RunToEnd();
+		Assert.InRange(t, 2.9f, 3.3f);
+		string dump = Host.DumpScene();
+		Assert.Contains("C1 [active] pos=(1.00, 1.50, 4.00) rot=(0.00, 180.00, 0.00)", dump);
+		Assert.Contains("Camera enabled fov=30.00", dump);
+		Assert.Contains("Acam [active] pos=(0.00, 1.00, 2.00) rot=(0.00, 180.00, 0.00) scale=(1.00, 1.00, 1.00)\n  Camera disabled", dump);
+	}
+
+	[Fact]
+	public void ImmediateCutsAtOnceContinuousMovesAndStopLeavesItBetween()
+	{
+		Stage stage = new Stage(Place + "camera: move(name=C1, x=-1, transition=immediate)\n"
+			+ "direct: wait(time=0.2)\ncamera: move(name=C1, x=1, type=uniform)\n"
+			+ "direct: wait(time=1)\ncamera: stop(name=C1)\n");
+		stage.Run(0.15f);
+		Near(new Vector3(-1, 1.5f, 4), Cam().position);
+		stage.Run(0.6f);
+		Assert.True(tvmlengine.cameradb.getCameraByname("C1").getStatusMove());
+		Assert.InRange(Cam().position.x, -0.8f, -0.4f);
+		stage.RunToEnd();
+		stage.Run(1);
+		Assert.False(tvmlengine.cameradb.getCameraByname("C1").getStatusMove());
+		Assert.InRange(Cam().position.x, -0.2f, 0.2f);
+	}
+
+	[Fact]
+	public void CloseupFramesAPropFromInFrontAndTracksIt()
+	{
+		Stage stage = new Stage(Place + "prop: openmodel(name=P1, filename=none)\ndirect: wait(time=0.1)\n"
+			+ "camera: closeup(name=C1, target=P1, wait=yes)\ncamera: closeup(name=C1, target=NOBODY)\ndirect: wait(time=0.5)\n");
+		stage.Run(0.1f);
+		Transform p = tvmlengine.propdb.getPropByname("P1").transform;
+		p.position = new Vector3(0, 1, 0);
+		p.eulerAngles = new Vector3(0, 90, 0);
+		stage.Run(2.5f);
+		Near(new Vector3(0.54f, 1, 0), Cam().position);
+		Near(new Vector3(0, 270, 0), Cam().eulerAngles);
+		p.position = new Vector3(0, 1, 2);
+		stage.RunToEnd();
+		Near(new Vector3(0.54f, 1, 2), Cam().position);
+	}
+
+	[Fact]
+	public void WithoutDollyTheCameraOnlyTurnsAndZooms()
+	{
+		Stage stage = new Stage(Place + "prop: openmodel(name=P1, filename=none)\n"
+			+ "camera: closeup(name=C1, target=P1, dolly=off, transition=immediate)\n");
+		stage.RunToEnd();
+		Near(new Vector3(0, 1.5f, 4), Cam().position);
+		Near(Vector3.zero - Cam().position, Cam().rotation * Vector3.forward * 4.27f);
+		Assert.InRange(tvmlengine.cameradb.getCameraByname("C1").GetComponent<Camera>().fieldOfView, 6.5f, 7.0f);
+	}
+
+	[Fact]
+	public void RevolveCirclesThePointLookingAtIt()
+	{
+		Stage stage = new Stage(Place + "camera: revolve(name=C1, x=0, y=1.5, z=0, ry=90, speed=2, wait=yes)\n");
+		float t = stage.RunToEnd();
+		Assert.InRange(t, 0.4f, 0.7f);
+		Near(new Vector3(4, 1.5f, 0), Cam().position);
+		Near(new Vector3(0, 270, 0), Cam().eulerAngles);
+	}
+
+	[Fact]
+	public void EditCameraSetsOrthographicSizeAndClipPlanes()
+	{
+		Stage stage = new Stage(Place + "camera: editcamera(name=C1, mode=orthographic, size=3, farClipPlane=50)\n");
+		stage.RunToEnd();
+		Assert.Contains("orthographic size=3.00 clip=0.30..50.00", Host.DumpScene());
+	}
+}

@@ -312,8 +312,9 @@ public class TCamera : MonoBehaviour
 		if (head != null) {
 			return head.position;
 		}
-		float hip = (ch.model.bobmaryparam != null && ch.model.bobmaryparam["initpose_hiplevel"] != null) ? (float)ch.model.bobmaryparam["initpose_hiplevel"] : 0.75f;
-		return Body(target, kind).position + Vector3.up * (2.0f * hip);
+		// A head stands about 1.7 times as high as the hips.
+		float hip = (ch.model.bobmaryparam != null && ch.model.bobmaryparam["initpose_hiplevel"] != null) ? (float)ch.model.bobmaryparam["initpose_hiplevel"] : 0.381f;
+		return Body(target, kind).position + Vector3.up * (1.7f * hip);
 	}
 
 	static Transform Body(object target, E_CAMERA_TARGET kind)

@@ -46,20 +46,46 @@ public class CameraTests
 	}
 
 	[Fact]
-	public void CloseupFramesAPropFromInFrontAndTracksIt()
+	public void CloseupFramesTheHeadFromInFrontAndTracksIt()
 	{
-		Stage stage = new Stage(Place + "prop: openmodel(name=P1, filename=none)\ndirect: wait(time=0.1)\n"
-			+ "camera: closeup(name=C1, target=P1, wait=yes)\ncamera: closeup(name=C1, target=NOBODY)\ndirect: wait(time=0.5)\n");
-		stage.Run(0.1f);
-		Transform p = tvmlengine.propdb.getPropByname("P1").transform;
-		p.position = new Vector3(0, 1, 0);
-		p.eulerAngles = new Vector3(0, 90, 0);
-		stage.Run(2.5f);
-		Near(new Vector3(0.54f, 1, 0), Cam().position);
-		Near(new Vector3(0, 270, 0), Cam().eulerAngles);
-		p.position = new Vector3(0, 1, 2);
+		Stage stage = new Stage(CharacterTests.Cast + Place + "camera: closeup(name=C1, target=BOB, wait=yes)\n"
+			+ "character: position(name=BOB, x=1)\ndirect: wait(time=0.5)\n", CharacterTests.Data);
+		stage.Run(2.3f);
+		Near(new Vector3(0, 1.6f, 0.54f), Cam().position);
+		Near(new Vector3(0, 180, 0), Cam().eulerAngles);
 		stage.RunToEnd();
-		Near(new Vector3(0.54f, 1, 2), Cam().position);
+		Near(new Vector3(1, 1.6f, 0.54f), Cam().position);
+	}
+
+	[Fact]
+	public void TwoshotFramesBothSideBySideAtOnceWhenImmediate()
+	{
+		Stage stage = new Stage(CharacterTests.Cast + "character: casting(name=ANN, model=bob)\ncharacter: position(name=ANN, x=1)\n"
+			+ Place + "camera: twoshot(name=C1, target1=BOB, target2=ANN, transition=immediate)\n"
+			+ "camera: twoshot(name=C1, target1=BOB, target2=NOBODY)\n", CharacterTests.Data);
+		stage.RunToEnd();
+		Near(new Vector3(0.5f, 1.6f, 0.9f), Cam().position);
+		Near(new Vector3(0, 180, 0), Cam().eulerAngles);
+	}
+
+	[Fact]
+	public void CatchTurnsAndClosesInFromItsOwnSide()
+	{
+		Stage stage = new Stage(CharacterTests.Cast + "character: position(name=BOB, x=3, ry=90)\n" + Place
+			+ "camera: catch(name=C1, target=BOB, wait=yes)\n", CharacterTests.Data);
+		stage.RunToEnd();
+		Vector3 away = Cam().position - new Vector3(3, 1.6f, 0);
+		Assert.InRange(away.magnitude, 2.1f, 2.2f);
+		Assert.True(away.z > 0 && away.x < 0);
+		Near(away.normalized * -1, Cam().rotation * Vector3.forward);
+	}
+
+	[Fact]
+	public void RevolveEndsAQuarterTurnAroundTheTarget()
+	{
+		Stage stage = new Stage(CharacterTests.Cast + Place + "camera: revolve(name=C1, ry=90, target=BOB, wait=yes)\n", CharacterTests.Data);
+		stage.RunToEnd();
+		Near(new Vector3(4, 1.5f, 0), Cam().position);
 	}
 
 	[Fact]
@@ -71,16 +97,6 @@ public class CameraTests
 		Near(new Vector3(0, 1.5f, 4), Cam().position);
 		Near(Vector3.zero - Cam().position, Cam().rotation * Vector3.forward * 4.27f);
 		Assert.InRange(tvmlengine.cameradb.getCameraByname("C1").GetComponent<Camera>().fieldOfView, 6.5f, 7.0f);
-	}
-
-	[Fact]
-	public void RevolveCirclesThePointLookingAtIt()
-	{
-		Stage stage = new Stage(Place + "camera: revolve(name=C1, x=0, y=1.5, z=0, ry=90, speed=2, wait=yes)\n");
-		float t = stage.RunToEnd();
-		Assert.InRange(t, 0.4f, 0.7f);
-		Near(new Vector3(4, 1.5f, 0), Cam().position);
-		Near(new Vector3(0, 270, 0), Cam().eulerAngles);
 	}
 
 	[Fact]

@@ -55,6 +55,7 @@ public class TCamera : MonoBehaviour
 	/// </summary>
 	public void Position(float x, float y, float z, float rx, float ry, float rz, float vangle)
 	{
+		Stop();
 		transform.position = new Vector3(x, y, z);
 		transform.eulerAngles = new Vector3(rx, ry, rz);
 		GetComponent<Camera>().fieldOfView = vangle;

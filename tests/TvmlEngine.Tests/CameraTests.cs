@@ -49,12 +49,16 @@ public class CameraTests
 	public void CloseupFramesTheHeadFromInFrontAndTracksIt()
 	{
 		Stage stage = new Stage(CharacterTests.Cast + Place + "camera: closeup(name=C1, target=BOB, wait=yes)\n"
-			+ "character: position(name=BOB, x=1)\ndirect: wait(time=0.5)\n", CharacterTests.Data);
+			+ "character: position(name=BOB, x=1)\ndirect: wait(time=0.5)\n" + Place, CharacterTests.Data);
 		stage.Run(2.3f);
 		Near(new Vector3(0, 1.6f, 0.54f), Cam().position);
 		Near(new Vector3(0, 180, 0), Cam().eulerAngles);
-		stage.RunToEnd();
+		stage.Run(0.4f);
 		Near(new Vector3(1, 1.6f, 0.54f), Cam().position);
+		// Placing the camera ends the tracking.
+		stage.RunToEnd();
+		stage.Run(0.5f);
+		Near(new Vector3(0, 1.5f, 4), Cam().position);
 	}
 
 	[Fact]

@@ -93,14 +93,14 @@ public class CameraTests
 	}
 
 	[Fact]
-	public void WithoutDollyTheCameraOnlyTurnsAndZooms()
+	public void WithoutDollyTheCameraOnlyTurnsAndZoomsOnAProp()
 	{
-		Stage stage = new Stage(Place + "prop: openmodel(name=P1, filename=none)\n"
-			+ "camera: closeup(name=C1, target=P1, dolly=off, transition=immediate)\n");
+		Stage stage = new Stage(Place + "prop: openmodel(name=cup, filename=cup)\nprop: position(name=cup, x=0, y=1, z=0)\n"
+			+ "camera: closeup(name=C1, target=cup, dolly=off, transition=immediate)\n", CharacterTests.Data + "/props");
 		stage.RunToEnd();
 		Near(new Vector3(0, 1.5f, 4), Cam().position);
-		Near(Vector3.zero - Cam().position, Cam().rotation * Vector3.forward * 4.27f);
-		Assert.InRange(tvmlengine.cameradb.getCameraByname("C1").GetComponent<Camera>().fieldOfView, 6.5f, 7.0f);
+		Near(new Vector3(0, -0.5f, -4), Cam().rotation * Vector3.forward * 4.03f);
+		Assert.InRange(tvmlengine.cameradb.getCameraByname("C1").GetComponent<Camera>().fieldOfView, 7.0f, 7.2f);
 	}
 
 	[Fact]

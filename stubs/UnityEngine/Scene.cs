@@ -12,16 +12,30 @@ namespace UnityEngine
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
+		public bool orthographic { get; set; }
+		public float orthographicSize { get; set; } = 5;
+		public float nearClipPlane { get; set; } = 0.3f;
+		public float farClipPlane { get; set; } = 1000;
 
 		internal override string Describe() {
 			return "Camera " + (enabled ? "enabled" : "disabled") + " fov=" + Host.F(fieldOfView) + " rect=" + Host.F(rect)
-				+ " background=" + Host.F(backgroundColor);
+				+ " background=" + Host.F(backgroundColor) + (orthographic ? " orthographic size=" + Host.F(orthographicSize) : " perspective")
+				+ " clip=" + Host.F(nearClipPlane) + ".." + Host.F(farClipPlane);
 		}
 	}
 
+	public enum LightType { Spot, Directional, Point }
+
 	public sealed class Light : Behaviour {
+		public LightType type { get; set; } = LightType.Point;
+		public Color color { get; set; } = Color.white;
+		public float intensity { get; set; } = 1;
+		public float range { get; set; } = 10;
+		public float spotAngle { get; set; } = 30;
+
 		internal override string Describe() {
-			return "Light " + (enabled ? "enabled" : "disabled");
+			return "Light " + (enabled ? "enabled" : "disabled") + " type=" + type + " color=" + Host.F(color)
+				+ " intensity=" + Host.F(intensity) + " range=" + Host.F(range) + " spotAngle=" + Host.F(spotAngle);
 		}
 	}
 

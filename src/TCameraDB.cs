@@ -19,14 +19,27 @@ public class TCameraDB : MonoBehaviour
 	private string _layername = "Default";
 
 	/// <summary>
-	/// The player's viewport, as fractions of the screen. Update applies it to every camera while
-	/// CameraRectIsChanged is set.
+	/// The player's viewport, as fractions of the screen. Setting CameraRectIsChanged applies it to
+	/// every camera at once; it stays set to the end of the frame, so the captions' Update sees it.
 	/// </summary>
 	public float X = 0.0f;
 	public float Y = 0.0f;
 	public float Width = 1.0f;
 	public float Height = 1.0f;
-	public bool CameraRectIsChanged { get; set; }
+	bool rectIsChanged;
+	public bool CameraRectIsChanged
+	{
+		get { return rectIsChanged; }
+		set {
+			rectIsChanged = value;
+			if (value) {
+				foreach (GameObject cobj in cameraobject) {
+					cobj.GetComponent<Camera>().rect = new Rect(X, Y, Width, Height);
+				}
+				StartCoroutine(ClearRectIsChanged());
+			}
+		}
+	}
 
 	void Awake()
 	{
@@ -42,21 +55,10 @@ public class TCameraDB : MonoBehaviour
 		activeCamera = null;
 	}
 
-	void Update()
-	{
-		if (CameraRectIsChanged) {
-			foreach (GameObject cobj in cameraobject) {
-				cobj.GetComponent<Camera>().rect = new Rect(X, Y, Width, Height);
-			}
-			StartCoroutine(ClearRectIsChanged());
-		}
-	}
-
-	// Cleared at the end of the frame, so that the captions' Update sees the change too.
 	IEnumerator ClearRectIsChanged()
 	{
 		yield return new WaitForEndOfFrame();
-		CameraRectIsChanged = false;
+		rectIsChanged = false;
 	}
 
 	public void deleteAllCameras()

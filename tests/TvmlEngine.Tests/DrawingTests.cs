@@ -107,12 +107,13 @@ public class DrawingTests
 	}
 
 	[Fact]
-	public void ANewViewportLaysDrawingsOutAgain()
+	public void ANewViewportLaysDrawingsAndCaptionsOutAgain()
 	{
-		Stage s = new Stage(Plate, Data);
+		Stage s = new Stage(CharacterTests.Cast + "character: talk(name=BOB, text=\"Hello there\")\n" + Plate.Replace("logo.png", "draw/logo.png"), CharacterTests.Data);
 		s.RunToEnd();
 		s.Engine.setPlayerViewPortRect(0, 0, 0.5f, 0.5f);
 		s.Run(0.1f);
+		Assert.Contains("text=\"Hello there\" fontSize=18 pixelOffset=(320.00, 18.00)", Of("SubtitleText"));
 		Assert.Contains("pixelInset=(64.00, 9.00, 512.00, 54.00)", Of("b1"));
 		Assert.Contains("fontSize=36 pixelOffset=(320.00, 72.00)", Of("t1"));
 	}

@@ -11,7 +11,6 @@ public class TMovie : MonoBehaviour
 
 	private TLoadTextures m_loadTexture;
 	private MovieTexture m_movieTexture;
-	private bool m_loadFailed;
 	private bool m_paused;
 	private int m_repeat;
 	private int m_played;
@@ -39,7 +38,6 @@ public class TMovie : MonoBehaviour
 			m_movieTexture = m_loadTexture.GetMovieTexture();
 		}
 		if (m_movieTexture == null) {
-			m_loadFailed = true;
 			TError.Log(gameObject, "ERROR: movie " + name + " could not load " + filename);
 		}
 		movieFileLoadStatus = false;
@@ -55,7 +53,7 @@ public class TMovie : MonoBehaviour
 		movieStatus = movieFileLoadStatus = false;
 	}
 
-	public bool checkAvailability() { return m_movieTexture != null && !m_loadFailed; }
+	public bool checkAvailability() { return m_movieTexture != null; }
 
 	// Each time the movie ends it starts again until it has played repeat times.
 	void Update()

@@ -182,7 +182,7 @@ public class TCamera : MonoBehaviour
 		this.track = track;
 		easing = type;
 		elapsed = 0;
-		duration = standard / (speed > 0 ? speed : 1.0f);
+		duration = TMath.Duration(standard, speed);
 		fromPos = toPos = transform.position;
 		fromRot = toRot = transform.rotation;
 		fromFov = toFov = GetComponent<Camera>().fieldOfView;

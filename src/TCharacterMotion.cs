@@ -34,11 +34,6 @@ public partial class TCharacter
 
 	string actionClip;
 
-	static float Duration(float standard, float speed)
-	{
-		return standard / (speed > 0 ? speed : 1.0f);
-	}
-
 	static float DeltaAngle(float from, float to)
 	{
 		float d = (to - from) % 360.0f;
@@ -48,11 +43,6 @@ public partial class TCharacter
 			d += 360.0f;
 		}
 		return d;
-	}
-
-	static float Lerp(float from, float to, float p)
-	{
-		return from + (to - from) * p;
 	}
 
 	// Writes a joint's angles with the on/off motions' offset on top.
@@ -69,7 +59,7 @@ public partial class TCharacter
 		lookTarget = null;
 		lookStatus = false;
 		gazeStatus = true;
-		StartHead(new Vector3(rx, ry, rz), Duration(0.5f, speed), type, skip);
+		StartHead(new Vector3(rx, ry, rz), TMath.Duration(0.5f, speed), type, skip);
 	}
 
 	public void Look(object target, float speed, string type, bool track, bool skip)
@@ -78,10 +68,10 @@ public partial class TCharacter
 		lookStatus = true;
 		if (target is string) {
 			lookTarget = null;
-			StartHead(Vector3.zero, Duration(0.5f, speed), type, skip);
+			StartHead(Vector3.zero, TMath.Duration(0.5f, speed), type, skip);
 		} else {
 			lookTarget = track ? target : null;
-			StartHead(LookAngles(target), Duration(0.5f, speed), type, skip);
+			StartHead(LookAngles(target), TMath.Duration(0.5f, speed), type, skip);
 		}
 	}
 
@@ -108,7 +98,7 @@ public partial class TCharacter
 		}
 		headTime += dt;
 		float p = headDuration > 0 ? TMath.Ease(headType, headTime / headDuration) : 1.0f;
-		headAngles = new Vector3(Lerp(headFrom.x, headTo.x, p), Lerp(headFrom.y, headTo.y, p), Lerp(headFrom.z, headTo.z, p));
+		headAngles = new Vector3(Mathf.Lerp(headFrom.x, headTo.x, p), Mathf.Lerp(headFrom.y, headTo.y, p), Mathf.Lerp(headFrom.z, headTo.z, p));
 		SetJointAngles(E_NODE.Neck, headAngles.x * 0.4f, headAngles.y * 0.4f, headAngles.z * 0.4f);
 		SetJointAngles(E_NODE.Head, headAngles.x * 0.6f, headAngles.y * 0.6f, headAngles.z * 0.6f);
 		if (headTime >= headDuration) {
@@ -143,7 +133,7 @@ public partial class TCharacter
 		turnFrom = transform.parent.eulerAngles.y;
 		turnBy = mode == "absolute" ? DeltaAngle(turnFrom, d) : d;
 		turnTime = 0;
-		turnDuration = Duration(1.0f, speed);
+		turnDuration = TMath.Duration(1.0f, speed);
 		turnType = type;
 		turnStatus = true;
 		if (skip) {
@@ -171,7 +161,7 @@ public partial class TCharacter
 		tumbleFrom = new Vector3(e.x, 0, e.z);
 		tumbleTo = new Vector3(e.x + DeltaAngle(e.x, rx), 0, e.z + DeltaAngle(e.z, rz));
 		tumbleTime = 0;
-		tumbleDuration = Duration(1.0f, speed);
+		tumbleDuration = TMath.Duration(1.0f, speed);
 		tumbleStatus = true;
 		if (skip) {
 			StepTumble(tumbleDuration);
@@ -183,8 +173,8 @@ public partial class TCharacter
 		tumbleTime += dt;
 		float p = TMath.Ease("servo", tumbleTime / tumbleDuration);
 		Vector3 e = transform.parent.eulerAngles;
-		e.x = Lerp(tumbleFrom.x, tumbleTo.x, p);
-		e.z = Lerp(tumbleFrom.z, tumbleTo.z, p);
+		e.x = Mathf.Lerp(tumbleFrom.x, tumbleTo.x, p);
+		e.z = Mathf.Lerp(tumbleFrom.z, tumbleTo.z, p);
 		transform.parent.eulerAngles = e;
 		if (tumbleTime >= tumbleDuration) {
 			tumbleStatus = false;
@@ -202,7 +192,7 @@ public partial class TCharacter
 		}
 		bowLevel = level;
 		bowTime = 0;
-		bowDuration = Duration(2.0f, speed);
+		bowDuration = TMath.Duration(2.0f, speed);
 		bowType = type;
 		bowStatus = true;
 		if (skip) {
@@ -277,12 +267,12 @@ public partial class TCharacter
 		}
 		if (swingOn) {
 			swingTime += dt;
-			offset[(int)E_NODE.Spine].rz = 5.0f * swingDegree * (2.0f * Wave(swingTime / Duration(2.0f, swingSpeed) + 0.25f, swingType) - 1.0f);
+			offset[(int)E_NODE.Spine].rz = 5.0f * swingDegree * (2.0f * Wave(swingTime / TMath.Duration(2.0f, swingSpeed) + 0.25f, swingType) - 1.0f);
 		}
 		bool auto = autogestureOn && talkStatus;
 		if (gestureOn || auto) {
 			gestureTime += dt;
-			float period = gestureOn ? Duration(1.5f, gestureSpeed) : 1.5f;
+			float period = gestureOn ? TMath.Duration(1.5f, gestureSpeed) : 1.5f;
 			string type = gestureOn ? gestureType : autogestureType;
 			float a = 30.0f * (gestureOn ? gestureDegree : 1.0f);
 			offset[(int)E_NODE.RightElbow].ry = a * Wave(gestureTime / period, type);
@@ -355,7 +345,7 @@ public partial class TCharacter
 			moveRotFrom.z + DeltaAngle(moveRotFrom.z, rz));
 		moveType = type;
 		moveTime = 0;
-		moveDuration = Duration(1.0f, speed);
+		moveDuration = TMath.Duration(1.0f, speed);
 		// With gravity the fall from rest takes its own time.
 		if (type == E_CHARACTER_MOVE_TYPE.ECMT_GRAVITY && yPis != E_PARSER_PARAMETER_IS.EPPI_SYSTEM && y < movePosFrom.y) {
 			moveDuration = Mathf.Sqrt(2.0f * (movePosFrom.y - y) / 9.8f);
@@ -374,15 +364,15 @@ public partial class TCharacter
 		float p = moveType == E_CHARACTER_MOVE_TYPE.ECMT_SERVO ? TMath.Ease("servo", t) : t;
 		float py = moveType == E_CHARACTER_MOVE_TYPE.ECMT_GRAVITY ? t * t : p;
 		Vector3 pos = transform.parent.position;
-		if (moveAxis[0]) { pos.x = Lerp(movePosFrom.x, movePosTo.x, p); }
-		if (moveAxis[1]) { pos.y = Lerp(movePosFrom.y, movePosTo.y, py); }
-		if (moveAxis[2]) { pos.z = Lerp(movePosFrom.z, movePosTo.z, p); }
+		if (moveAxis[0]) { pos.x = Mathf.Lerp(movePosFrom.x, movePosTo.x, p); }
+		if (moveAxis[1]) { pos.y = Mathf.Lerp(movePosFrom.y, movePosTo.y, py); }
+		if (moveAxis[2]) { pos.z = Mathf.Lerp(movePosFrom.z, movePosTo.z, p); }
 		transform.parent.position = pos;
 		if (moveAxis[3] || moveAxis[4] || moveAxis[5]) {
 			Vector3 e = transform.parent.eulerAngles;
-			if (moveAxis[3]) { e.x = Lerp(moveRotFrom.x, moveRotTo.x, p); }
-			if (moveAxis[4]) { e.y = Lerp(moveRotFrom.y, moveRotTo.y, p); }
-			if (moveAxis[5]) { e.z = Lerp(moveRotFrom.z, moveRotTo.z, p); }
+			if (moveAxis[3]) { e.x = Mathf.Lerp(moveRotFrom.x, moveRotTo.x, p); }
+			if (moveAxis[4]) { e.y = Mathf.Lerp(moveRotFrom.y, moveRotTo.y, p); }
+			if (moveAxis[5]) { e.z = Mathf.Lerp(moveRotFrom.z, moveRotTo.z, p); }
 			transform.parent.eulerAngles = e;
 		}
 		if (moveTime >= moveDuration) {

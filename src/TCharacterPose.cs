@@ -120,7 +120,7 @@ public partial class TCharacter
 	public void Pose(string pose, float speed, string type, bool skip)
 	{
 		sequenceposeStatus = false;
-		poseStatus = StartPose(pose, POSE_DURATION / (speed > 0 ? speed : 1.0f), type);
+		poseStatus = StartPose(pose, TMath.Duration(POSE_DURATION, speed), type);
 		if (poseStatus && skip) {
 			poseTime = poseDuration;
 			MovePose();

@@ -88,7 +88,7 @@ public partial class TCharacter
 		mouthFrom = mouthDegree;
 		mouthTo = on ? degree : 0.0f;
 		mouthTime = 0.0f;
-		mouthDuration = speed > 0 ? OPENMOUTH_DURATION / speed : OPENMOUTH_DURATION;
+		mouthDuration = TMath.Duration(OPENMOUTH_DURATION, speed);
 		openMouthStatus = true;
 		if (skip) {
 			mouthTime = mouthDuration;
@@ -117,7 +117,7 @@ public partial class TCharacter
 			}
 		}
 		faceTime = 0.0f;
-		faceDuration = speed > 0 ? EXPRESSION_DURATION / speed : EXPRESSION_DURATION;
+		faceDuration = TMath.Duration(EXPRESSION_DURATION, speed);
 		expressionStatus = true;
 		if (skip) {
 			faceTime = faceDuration;

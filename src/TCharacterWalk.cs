@@ -108,7 +108,7 @@ public partial class TCharacter
 		jumpFromRy = p.eulerAngles.y;
 		jumpTurn = d + 360.0f * spin;
 		jumpHeight = height;
-		jumpTime = JUMPTIME / (speed > 0 ? speed : 1.0f);
+		jumpTime = TMath.Duration(JUMPTIME, speed);
 		jumpU = skip ? 1.0f : 0.0f;
 		jumpStatus = !skip;
 		PoseJump(jumpU);
@@ -142,7 +142,7 @@ public partial class TCharacter
 		walkU = 0;
 		walkLead = lead;
 		walkType = type;
-		walkTime = STEPTIME / (speed > 0 ? speed : 1.0f);
+		walkTime = TMath.Duration(STEPTIME, speed);
 		footAt[0] = footAt[1] = walkFrom;
 		walkFromRy = walkToRy = p.eulerAngles.y;
 		if (turn) {
@@ -158,7 +158,7 @@ public partial class TCharacter
 	{
 		hipFrom = hipOffset;
 		hipTo = to;
-		sitTime = SITTIME / (speed > 0 ? speed : 1.0f);
+		sitTime = TMath.Duration(SITTIME, speed);
 		sitU = 0;
 		if (skip) {
 			sitU = 1;

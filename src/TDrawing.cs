@@ -138,7 +138,7 @@ public class TDrawing
 		this.x = x;
 		this.y = y;
 		moveTime = 0;
-		moveDuration = 1.0f / (speed > 0 ? speed : 1.0f);
+		moveDuration = TMath.Duration(1.0f, speed);
 		moveStatus = !skip;
 	}
 
@@ -166,7 +166,7 @@ public class TDrawing
 		float percent = DrawingAccessories.GetLength((transparent ?? "").Replace("%", ""), 100.0f, 100.0f);
 		toAlpha = Mathf.Clamp01(1.0f - percent / 100.0f);
 		fadeTime = 0;
-		fadeDuration = 1.0f / (speed > 0 ? speed : 1.0f);
+		fadeDuration = TMath.Duration(1.0f, speed);
 		fadeStatus = !skip;
 		if (skip) {
 			alpha = toAlpha;

@@ -109,6 +109,14 @@ public class TMath : MonoBehaviour {
 		return 1.0f - (1.0f - t) * (1.0f - t);
 	}
 
+	/// <summary>
+	/// A motion's duration: its standard duration over speed; a speed <= 0 means the default, 1.
+	/// </summary>
+	public static float Duration(float standard, float speed)
+	{
+		return standard / (speed > 0 ? speed : 1.0f);
+	}
+
 	public static float Ease(E_CAMERA_TYPE type, float t)
 	{
 		return Ease(type == E_CAMERA_TYPE.ECT_UNIFORM ? "uniform" : type == E_CAMERA_TYPE.ECT_HUMANLIKE ? "humanlike" : "servo", t);

@@ -181,10 +181,7 @@ public partial class TProp : MonoBehaviour
 	//------------------
 	static float Duration(float speed, E_PARSER_PARAMETER_TYPE speedType)
 	{
-		if (speedType != E_PARSER_PARAMETER_TYPE.EPPT_NUMBER || speed <= 0) {
-			speed = 1.0f;
-		}
-		return MoveDuration / speed;
+		return TMath.Duration(MoveDuration, speedType == E_PARSER_PARAMETER_TYPE.EPPT_NUMBER ? speed : 0);
 	}
 
 	static Vector3 Given(Vector3 v, float x, float y, float z, E_PARSER_PARAMETER_IS xPis, E_PARSER_PARAMETER_IS yPis, E_PARSER_PARAMETER_IS zPis)

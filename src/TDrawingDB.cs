@@ -33,7 +33,7 @@ public class TDrawingDB : MonoBehaviour
 	}
 
 	// Parents come before their children in the list, so each is laid out on its parent's new place.
-	private void LayoutAll()
+	public void LayoutAll()
 	{
 		foreach (TDrawing drawing in DrawingServer) {
 			drawing.Layout(screenWidth, screenHeight);

@@ -3538,6 +3538,7 @@ public class tvmlengine : MonoBehaviour {
 				if( sound != null && sound.Name == name ) {
 					sound.Move(x,y, speed, m_SkipScript);
 					sound.setMoveAsync( wait );
+					if( m_SkipScript ) { drawingdb.LayoutAll(); }
 				}
             } if( doit.commandname=="wait_move" ) {
                                 if( m_SkipScript ) { return; }
@@ -3568,6 +3569,7 @@ public class tvmlengine : MonoBehaviour {
                 if (sound != null) {
                     sound.Fade(transparent, speed, m_SkipScript);
                     sound.setFadeAsync(false);
+                    if( m_SkipScript ) { drawingdb.LayoutAll(); }
                 }
             } if( doit.commandname=="wait_fade" ) {
                                 if( m_SkipScript ) { return; }

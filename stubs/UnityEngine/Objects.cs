@@ -115,6 +115,8 @@ namespace UnityEngine
 			for (Type t = src.GetType(); t != typeof(Component) && t != null; t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour)) continue;
+					// A script's fields are copied only where Unity serializes them; the rest keep the new instance's initialisers.
+					if (t.Assembly != typeof(Object).Assembly && !Serialized(f)) continue;
 					f.SetValue(dst, Remap(f.GetValue(src), map));
 				}
 			}
@@ -122,17 +124,29 @@ namespace UnityEngine
 			dst.Copied();
 		}
 
+		static bool Serialized(FieldInfo f) {
+			return (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && Serialized(f.FieldType);
+		}
+
+		// Plain values, Unity's objects and value types, and arrays and lists of them.
+		static bool Serialized(Type t) {
+			if (t.IsArray) return Serialized(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.IsValueType && t.Assembly == typeof(Object).Assembly);
+		}
+
+		// An array or list becomes a new one, so that no copy shares it.
 		static object Remap(object v, Dictionary<object, object> map) {
 			if (v == null) return null;
 			object m;
 			if (v is Object && map.TryGetValue(v, out m)) return m;
 			Type t = v.GetType();
-			if (t.IsArray && typeof(Object).IsAssignableFrom(t.GetElementType())) {
+			if (t.IsArray) {
 				Array a = (Array)v, b = Array.CreateInstance(t.GetElementType(), a.Length);
 				for (int i = 0; i < a.Length; i++) b.SetValue(Remap(a.GetValue(i), map), i);
 				return b;
 			}
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(t.GetGenericArguments()[0])) {
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) {
 				IList a = (IList)v, b = (IList)Activator.CreateInstance(t);
 				foreach (object o in a) b.Add(Remap(o, map));
 				return b;

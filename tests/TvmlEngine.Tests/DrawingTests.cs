@@ -68,6 +68,12 @@ public class DrawingTests
 		Assert.Null(Of("t1"));
 		Assert.Empty(s.Engine.getErrorMessage());
 		Assert.Empty(tvmlengine.drawingdb.DrawingServer);
+
+		// Skipped, a move and a fade are laid out at their end at once, the children with their plate.
+		s = new Stage(Plate + "direct: skipscript(switch=on)\ndrawing: move(name=b1, x=30%, y=-40%)\ndrawing: fade(name=b1, transparent=50%)\n", Data);
+		s.RunToEnd();
+		Assert.Equal(new[] { 512, 0.5f }, Place("b1"));
+		Assert.Equal(new[] { 972.8f, 0.5f }, Place("i1"));
 	}
 
 	[Fact]

@@ -101,6 +101,17 @@ public class MotionTests
 		Assert.True(Character("BOB").getStatusAction());
 	}
 
+	// Characters cast from one model keep their own state: each ends where it was sent.
+	[Fact]
+	public void TwoCharactersOfOneModelMoveAtOnceEachToItsOwnPoint()
+	{
+		Stage s = new Stage(Cast + "character: casting(name=ANN, model=bob)\ncharacter: position(name=BOB, z=0.5)\n"
+			+ "character: move(name=BOB, x=3, type=uniform, speed=0.5)\ncharacter: move(name=ANN, z=-1, type=uniform, speed=0.5)\ndirect: wait(time=2.5)\n", Data);
+		s.RunToEnd();
+		Assert.Equal(new Vector3(3, 0, 0.5f), Parent("BOB"));
+		Assert.Equal(new Vector3(0, 0, -1), Parent("ANN"));
+	}
+
 	[Fact]
 	public void MoveKeepsTheAxesNotGivenAndAThrowComesToRestOnTheFloor()
 	{

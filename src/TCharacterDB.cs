@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -142,9 +143,6 @@ public class TCharacterDB : MonoBehaviour
             cname.RemoveAt(id);
 
             numchar--;
-            // nummodel drops with each deleted character, although no model entry is removed from
-            // modeldb.
-            nummodel--;
         }
     }
 
@@ -205,9 +203,9 @@ public class TCharacterDB : MonoBehaviour
 
     public bool getStatusAddModel()
     {
-        // A loader error code of 1 turns the status to failure; otherwise the flag set by addModel
-        // is reported as it stands.
-        if (m_loadModels.CheckLoadmodelerror() == 1)
+        // True while a model loads, so a waiting script holds until the load is over; then true
+        // only if it succeeded. A loader error code of 1 turns the status to failure.
+        if (!loadWait && m_loadModels.CheckLoadmodelerror() == 1)
         {
             loadStatus = false;
         }
@@ -249,8 +247,7 @@ public class TCharacterDB : MonoBehaviour
             }
             else
             {
-                // A download error stays in the errors list, and since that list is never emptied,
-                // every later XML parse is skipped too.
+                // A download error stays in the errors list until the next model load empties it.
                 this.errors.Add(www.error);
             }
 
@@ -283,10 +280,9 @@ public class TCharacterDB : MonoBehaviour
                     {
                         XmlElement elem = (XmlElement)node;
                         float val = 0;
-                        // float.Parse follows the current culture and throws FormatException on
-                        // bad text; only ArgumentNullException is caught here, so other errors
-                        // leave the coroutine.
-                        val = float.Parse(node.InnerText);
+                        // Numbers are read with '.' as the decimal point whatever the culture; bad
+                        // text throws FormatException, which is logged below.
+                        val = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                         tempmodel.bobmaryparam[elem.GetAttribute("name")] = val;
                     }
                 }
@@ -295,7 +291,7 @@ public class TCharacterDB : MonoBehaviour
                     TError.Log(gameObject, String.Format("XMLError : \r\nXML NODE is NULL"));
                 }
             }
-            catch (System.ArgumentNullException e)
+            catch (Exception e) when (e is ArgumentNullException || e is FormatException)
             {
                 TError.Log(gameObject, String.Format("XMLError : \r\n{0}", e.Message), e);
             }
@@ -340,7 +336,7 @@ public class TCharacterDB : MonoBehaviour
                     TError.Log(gameObject, String.Format("XMLError : \r\nXML NODE is NULL"));
                 }
             }
-            catch (System.ArgumentNullException e)
+            catch (Exception e) when (e is ArgumentNullException || e is FormatException)
             {
                 TError.Log(gameObject, String.Format("XMLError : \r\n{0}", e.Message), e);
             }
@@ -488,9 +484,13 @@ public class TCharacterDB : MonoBehaviour
                         {
                             XmlElement elem0 = (XmlElement)node0;
                             string boneName = elem0.GetAttribute("name");
-                            // An unknown bone name throws ArgumentException here; nothing in this
-                            // block catches it, so the whole coroutine stops.
-                            E_NODE nodeNumber = (E_NODE)Enum.Parse(typeof(E_NODE), boneName);
+                            // An unknown bone name is logged and skipped, as an unknown blink is.
+                            E_NODE nodeNumber;
+                            if (!Enum.TryParse(boneName, out nodeNumber))
+                            {
+                                TError.Log(gameObject, String.Format("XMLError : \r\nunknown bone {0}", boneName));
+                                continue;
+                            }
                             Node bone_node = new Node();
 
                             if (node0.HasChildNodes)
@@ -505,9 +505,9 @@ public class TCharacterDB : MonoBehaviour
 
                                     // Axis text that does not parse is skipped and that axis keeps
                                     // 0; the parse after it repeats the same conversion.
-                                    if (float.TryParse(axes_str, out axes_value))
+                                    if (float.TryParse(axes_str, NumberStyles.Float, CultureInfo.InvariantCulture, out axes_value))
                                     {
-                                        axes_value = float.Parse(axes_str);
+                                        axes_value = float.Parse(axes_str, CultureInfo.InvariantCulture);
 
                                         switch (axes)
                                         {
@@ -618,9 +618,9 @@ public class TCharacterDB : MonoBehaviour
                                     string axes = elem1.GetAttribute("name");
                                     string axes_str = elem1.InnerText;
                                     float axes_value = 0.0f;
-                                    if (float.TryParse(axes_str, out axes_value))
+                                    if (float.TryParse(axes_str, NumberStyles.Float, CultureInfo.InvariantCulture, out axes_value))
                                     {
-                                        axes_value = float.Parse(axes_str);
+                                        axes_value = float.Parse(axes_str, CultureInfo.InvariantCulture);
 
 
                                         // The bone name is parsed only once a numeric axis value
@@ -703,6 +703,7 @@ public class TCharacterDB : MonoBehaviour
     private IEnumerator addModel_(string model, string filename)
     {
         tempmodel = new ModelDB();
+        this.errors.Clear();
 
         //モデルデータ読込み
         yield return StartCoroutine(LoadModelFromAssetBundle_core(model, filename));
@@ -720,10 +721,9 @@ public class TCharacterDB : MonoBehaviour
         // getModelByname returns the earlier entry.
         modeldb.Add(tempmodel);
 
-        // loadStatus goes back to false once loading ends, so after completion getStatusAddModel
-        // reports false whether or not loading succeeded.
+        // Once loading ends, getStatusAddModel reports whether a model came.
         loadWait = false;
-        loadStatus = false;
+        loadStatus = tempModelObject != null;
         nummodel++;
     }
 

@@ -63,6 +63,7 @@ public class TLoadModels : MonoBehaviour {
 		
 	IEnumerator LoadModel_core () {
 		m_gameObject = null;
+		loadmodelerror = 0;
 		switch (m_filetype) {
 		case TFILE_TYPE.RESOURCE:
 			if(m_modeltype== E_MODELTYPE.ANIMATABLE){
@@ -87,19 +88,19 @@ public class TLoadModels : MonoBehaviour {
 				StartCoroutine (LoadModelFromURL_StaticObj (SetAssetBundleExtension (m_filepath)));
 			}
 			break;
-		// With ANOTHER or an unknown type nothing sets m_gameObject, so the wait loop below never
-		// ends.
+		// With ANOTHER or an unknown type there is nothing to load, which counts as a failure.
 		case TFILE_TYPE.ANOTHER:
+			loadmodelerror=1;
 			yield return null;
 			break;
 		default:
+			loadmodelerror=1;
 			yield return null;
 			break;
 		}
 		
-		// This loop also never ends when a loader fails and leaves m_gameObject null; callers
-		// should check CheckLoadmodelerror.
-		while (m_gameObject == null) {
+		// Waits until the loader has the model or has failed.
+		while (m_gameObject == null && loadmodelerror == 0) {
 			yield return 0;
 		}
 	
@@ -162,8 +163,7 @@ public class TLoadModels : MonoBehaviour {
 
 				AssetBundle bundle = www.assetBundle; 
 
-				// A model name already loaded is skipped, leaving m_gameObject null and reporting
-				// an error.
+				// m_assetNames holds the models whose bundle is loaded now, until Unload below.
 				if (m_assetNames.Contains (m_modelName) == false) {
 					m_gameObject=bundle.mainAsset as GameObject;
 					m_assetNames.Add (m_modelName);
@@ -171,6 +171,7 @@ public class TLoadModels : MonoBehaviour {
 
 				// Unload(false) frees the bundle but keeps the objects already taken from it.
 				bundle.Unload (false);
+				m_assetNames.Remove (m_modelName);
 			}
 		} 
 		if (m_gameObject == null) {
@@ -198,6 +199,7 @@ public class TLoadModels : MonoBehaviour {
 				}
 				
 				bundle.Unload (false);
+				m_assetNames.Remove (m_modelName);
 			}
 		} 
 		if (m_gameObject == null) {

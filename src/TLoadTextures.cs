@@ -48,7 +48,7 @@ public class TLoadTextures : MonoBehaviour {
 	IEnumerator LoadMovieTexture_core () {
 		movietextureloaderror=0;
 		m_movieTexture = null;
-		// An invalid path starts no loader, so the wait below then never finishes.
+		// An invalid path or type starts no loader and counts as a failure.
 		if (m_fileScript.MOVIEFILEPATH_VALID (m_filepath)) {
 			switch (m_filetype) {
 			case TFILE_TYPE.RESOURCE:
@@ -61,14 +61,16 @@ public class TLoadTextures : MonoBehaviour {
 				StartCoroutine (LoadMovieTextureFromURL (m_filepath));
 				break;
 			default:
+				movietextureloaderror=1;
 				break;
 			}
 
-		} 
+		} else {
+			movietextureloaderror=1;
+		}
 
-		// The wait ends only once some loader sets m_movieTexture; a failed load keeps it null and
-		// the loop runs on.
-		while (m_movieTexture == null) {
+		// The wait ends once some loader sets m_movieTexture or the load has failed.
+		while (m_movieTexture == null && movietextureloaderror == 0) {
 			yield return 0;
 		}
 
@@ -124,8 +126,8 @@ public class TLoadTextures : MonoBehaviour {
 	IEnumerator LoadTexture_core () {
 		textureloaderror=0;
 		m_texture=null;
-		// As with movies, an invalid path or failed load leaves m_texture null and the wait loop
-		// below never exits.
+		// As with movies, an invalid path or type counts as a failure, and the wait below ends
+		// on the texture or a failure.
 		if (m_fileScript.IMAGEFILEPATH_VALID (m_filepath)) {
 			switch (m_filetype) {
 			case TFILE_TYPE.RESOURCE:
@@ -138,12 +140,15 @@ public class TLoadTextures : MonoBehaviour {
 				StartCoroutine (LoadImageTextureFromURL (m_filepath));
 				break;
 			default:
+				textureloaderror=1;
 				break;
 			}
 
-		} 
+		} else {
+			textureloaderror=1;
+		}
 
-		while (m_texture == null) {
+		while (m_texture == null && textureloaderror == 0) {
 			yield return 0;
 		}
 	 
@@ -177,11 +182,13 @@ public class TLoadTextures : MonoBehaviour {
 			Texture2D ntmp=new Texture2D(tmp.width, tmp.height);
 			ntmp.SetPixels(tmp.GetPixels());
 			ntmp.Apply(true);
+			Destroy(tmp);
 			m_texture=ntmp;
 		}else{
 			TError.Log (gameObject,m_www.error);
 			textureloaderror=1;
 		}
+		m_www.Dispose();
 
 
 	}

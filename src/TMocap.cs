@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.IO;
+using System.Globalization;
 using System.Xml.Serialization;
 
 
@@ -14,7 +15,8 @@ public class mocapDb
     public int     m_FrameCount;  //長さ
     public float   m_FrameTime;    //何fpsで記述しているか
     /// <summary>
-    /// Holds one pose per frame; its length comes from the Frames line read in makeMocapID.
+    /// Holds one pose per frame; its length comes from the Frames line read in makeMocapID, and
+    /// grows in addData when the motion is opened again from a longer file.
     /// </summary>
     public ManData[]  m_pData;    //記録データ(本来は配列長さで管理が必要)   
 }
@@ -81,7 +83,7 @@ public class TMocap : MonoBehaviour{
 		}
 		
 		int k=addData(id,filename);
-		return k;
+		return k == -1 ? -1 : id;
 	}
 	
 	//モーションのidを取得
@@ -243,9 +245,9 @@ public class TMocap : MonoBehaviour{
 					work =work.Substring(work.IndexOf("OFFSET"));
 					work.Trim();
 					tokens = work.Split (new char[]{' ', '\t'}, System.StringSplitOptions.RemoveEmptyEntries);
-					bvhjoint[j].offx = float.Parse(tokens[1]);
-					bvhjoint[j].offy =float.Parse(tokens[2]);
-					bvhjoint[j].offz = float.Parse(tokens[3]);
+					bvhjoint[j].offx = float.Parse(tokens[1], CultureInfo.InvariantCulture);
+					bvhjoint[j].offy =float.Parse(tokens[2], CultureInfo.InvariantCulture);
+					bvhjoint[j].offz = float.Parse(tokens[3], CultureInfo.InvariantCulture);
 					
 					
 					// The leg's vertical offsets, hip, knee, ankle, then the joint after the
@@ -356,11 +358,18 @@ public class TMocap : MonoBehaviour{
 					work =work.Substring(7);					
 					work.Trim();
 					((mocapDb)mocapdb[id]).m_FrameCount =int.Parse(work);
+					// A motion opened again under its name may have more frames than its array.
+					if (((mocapDb)mocapdb[id]).m_pData.Length < ((mocapDb)mocapdb[id]).m_FrameCount){
+						((mocapDb)mocapdb[id]).m_pData = new ManData[((mocapDb)mocapdb[id]).m_FrameCount];
+						for (int i=0;i<((mocapDb)mocapdb[id]).m_FrameCount;i++){
+							((mocapDb)mocapdb[id]).m_pData[i].node = new Node[50];
+						}
+					}
 				}else if (work.IndexOf("Frame Time:") != -1){
 					//Frame Time:を消す
 					work =work.Substring(11);					
 					work.Trim();
-					((mocapDb)mocapdb[id]).m_FrameTime =float.Parse(work);
+					((mocapDb)mocapdb[id]).m_FrameTime =float.Parse(work, CultureInfo.InvariantCulture);
 					timeexit=1;
 					n=0;
 				}else if (timeexit==1){
@@ -378,22 +387,22 @@ public class TMocap : MonoBehaviour{
 
 								if(bvhjoint[j].channels[i] == 0) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].mx = float.Parse(tokens[num])/height_offset;
+									((mocapDb)mocapdb[id]).m_pData[n].node[chest].mx = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
 								} else if(bvhjoint[j].channels[i] == 1) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].my = float.Parse(tokens[num])/height_offset;
+									((mocapDb)mocapdb[id]).m_pData[n].node[chest].my = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
 								} else if(bvhjoint[j].channels[i] == 2) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].mz = float.Parse(tokens[num])/ height_offset;
+									((mocapDb)mocapdb[id]).m_pData[n].node[chest].mz = float.Parse(tokens[num], CultureInfo.InvariantCulture)/ height_offset;
 								} else if(bvhjoint[j].channels[i] == 3) {
 									
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].rx = float.Parse(tokens[num]);
+									((mocapDb)mocapdb[id]).m_pData[n].node[chest].rx = float.Parse(tokens[num], CultureInfo.InvariantCulture);
 								} else if(bvhjoint[j].channels[i] == 4) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].ry = float.Parse(tokens[num]);
+									((mocapDb)mocapdb[id]).m_pData[n].node[chest].ry = float.Parse(tokens[num], CultureInfo.InvariantCulture);
 								} else if(bvhjoint[j].channels[i] == 5) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].rz = float.Parse(tokens[num]);
+									((mocapDb)mocapdb[id]).m_pData[n].node[chest].rz = float.Parse(tokens[num], CultureInfo.InvariantCulture);
 								}
 								
 							}

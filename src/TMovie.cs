@@ -31,7 +31,6 @@ public class TMovie : MonoBehaviour
 		if (GetComponent<TFilePath>().MOVIEFILEPATH_VALID(filename)) {
 			m_loadTexture.SetPath(filename, TFILE_TYPE.ANOTHER);
 			StartCoroutine(m_loadTexture.LoadMovieTexture());
-			// The loader waits on for ever when it fails, so its error is polled too.
 			while (m_loadTexture.GetMovieTexture() == null && m_loadTexture.CheckMovietextureloaderror() == 0) {
 				yield return null;
 			}

@@ -101,7 +101,6 @@ public partial class TProp : MonoBehaviour
 	{
 		m_loadModel.SetPath(filename, TFILE_TYPE.ANOTHER, name, E_MODELTYPE.staticObj);
 		StartCoroutine(m_loadModel.LoadModel());
-		// The loader waits on for ever when it fails, so its error is polled too.
 		while (m_loadModel.GetModel() == null && m_loadModel.CheckLoadmodelerror() == 0) {
 			yield return null;
 		}

@@ -62,7 +62,6 @@ public partial class TProp
 		}
 		m_loadTexture.SetPath(filename, TFILE_TYPE.ANOTHER);
 		StartCoroutine(m_loadTexture.LoadTexture());
-		// The loader waits on for ever when it fails, so its error is polled too.
 		while (m_loadTexture.GetTexture() == null && m_loadTexture.CheckTextureloaderror() == 0) {
 			yield return null;
 		}

@@ -213,8 +213,8 @@ public class TSet : TTvmlBase {
 
 	public bool getStatusAction(){
 		// Refreshes the stored status from the live animation, so it falls to false once playback
-		// ends.
-		m_setMove.action.status = m_setInstance.GetComponent< Animation >().isPlaying;
+		// ends; a set without a model or an Animation plays no action.
+		m_setMove.action.status = m_setInstance != null && m_setInstance.GetComponent< Animation >() != null && m_setInstance.GetComponent< Animation >().isPlaying;
 		return m_setMove.action.status;
 	}
 

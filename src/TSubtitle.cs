@@ -5,8 +5,8 @@ using System.Text.RegularExpressions;
 
 public class TSubtitle : MonoBehaviour
 {
-	private float ScreenWidth = Screen.width;
-	private float ScreenHeight = Screen.height;
+	private float ScreenWidth;
+	private float ScreenHeight;
 	
 	private SubtitleAttribute SubtitleAttribute;
 	
@@ -92,18 +92,16 @@ public class TSubtitle : MonoBehaviour
 	/// <summary>
 	/// Only line 1 starts the countdown, and only if no countdown is already running. A negative
 	/// Displaytime leaves the timer off, so the subtitle stays until replaced or switched off.
-	/// Starting the timer also stops any pending recalculation.
 	/// </summary>
 	public void LineNumberListner(int LineNumber)
 	{
 		if (LineNumber == 1 && !START_TIMER)
 		{
-				float _displaytime = Convert.ToInt16(SubtitleAttribute.Displaytime);
+				float _displaytime = Convert.ToSingle(SubtitleAttribute.Displaytime);
 				if (_displaytime > -1)
 				{
 					DisplayTime = _displaytime;
 					START_TIMER = true;
-					START_UPDATE = false;
 				}
 		}
 	}
@@ -144,7 +142,8 @@ public class TSubtitle : MonoBehaviour
 	
 	void Start()
 	{
-	
+		ScreenWidth = Screen.width;
+		ScreenHeight = Screen.height;
 	}
 	
 	public void Initialize()

@@ -13,9 +13,14 @@ public class TSuper : MonoBehaviour {
 	public bool isActive;	
 	
 	private GameObject superObj;
-	private float screenWidth = Screen.width;
-	private float screenHeight = Screen.height;
+	private float screenWidth;
+	private float screenHeight;
 	private GUIText guiText = new GUIText();
+	
+	void Awake() {
+		screenWidth = Screen.width;
+		screenHeight = Screen.height;
+	}
 	
 	/// <summary>
 	/// 初期化

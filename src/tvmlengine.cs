@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// The RequireComponent list makes the editor add every database and helper that LoadComponents
@@ -71,6 +72,10 @@ public class tvmlengine : MonoBehaviour {
 	/// </summary>
 	public int[]			linenumberIntrr;
 	public int				mainlinenumberIntrr;
+	/// <summary>
+	/// The interrupt type each depth returns to when the interrupt above it ends.
+	/// </summary>
+	public int[]			flagIntrrTypeIntrr;
 
 	/// <summary>
 	/// Set to 128 in Awake, so depths run from 1 to 127 and slot 0 of the stacks is never used.
@@ -236,6 +241,7 @@ public class tvmlengine : MonoBehaviour {
 		maxnumberofinterrptnesting = 128;
 		tvmlscriptarrayEsc = new string[maxnumberofinterrptnesting][];
 		linenumberIntrr = new int[maxnumberofinterrptnesting];
+		flagIntrrTypeIntrr = new int[maxnumberofinterrptnesting];
 	}
 	
 	/// <summary>
@@ -505,8 +511,8 @@ public class tvmlengine : MonoBehaviour {
 	
 	/// <summary>
 	/// Pushes the running script and its current line and plays the given script. When it ends,
-	/// sequencer pops back to the caller (flagIntrrType 1). Nesting is allowed. Past depth 127 the
-	/// depth stays at 127 and that slot is written over.
+	/// sequencer pops back to the caller (flagIntrrType 1), which gets its own type back. Nesting is
+	/// allowed. Past depth 127 the depth stays at 127 and that slot is written over.
 	/// </summary>
 	public void interruptScript(string tvmlscript)
 	{
@@ -528,6 +534,7 @@ public class tvmlengine : MonoBehaviour {
 		}else {
 		linenumberIntrr[flagIntrrDepth] = linenumber;
 		}
+		flagIntrrTypeIntrr[flagIntrrDepth] = flagIntrrType;
 		flagMainScript	= 0;
 		flagplay 		= true;
 		flagwait 		= false;
@@ -732,6 +739,7 @@ public class tvmlengine : MonoBehaviour {
                     // resumes on the next frame at the line after the one it was on.
                     linenumber = linenumberIntrr[flagIntrrDepth];
                     tvmlscriptarray = tvmlscriptarrayEsc[flagIntrrDepth];
+                    flagIntrrType = flagIntrrTypeIntrr[flagIntrrDepth];
                     flagIntrrDepth = flagIntrrDepth - 1;
                     // Back at depth 0, the main script and main resume line are restored in place
                     // of the values just popped.
@@ -3373,7 +3381,7 @@ public class tvmlengine : MonoBehaviour {
                         // Converts decibels to a linear gain, 10^(dB/20). For example, "-6dB"
                         // gives about 0.501 and "0dB" gives 1.0. float.Parse throws if the text
                         // before "dB" is not a number.
-                        db = float.Parse(level.Substring(0, shortnum));
+                        db = float.Parse(level.Substring(0, shortnum), CultureInfo.InvariantCulture);
                         db = Mathf.Pow(10.0f, db / 20.0f);
                         sound.Fade(db, fadespeed);
                     }
@@ -3388,7 +3396,7 @@ public class tvmlengine : MonoBehaviour {
                     {
                         // When the text is not a number, TryParse leaves the gain at 0, so the
                         // sound fades to silence.
-                        float.TryParse(level, out db);
+                        float.TryParse(level, NumberStyles.Float, CultureInfo.InvariantCulture, out db);
                         sound.Fade(db, fadespeed);
                     }
                 }
@@ -3423,7 +3431,7 @@ public class tvmlengine : MonoBehaviour {
                     }
                     else if ((shortnum = level.IndexOf("dB")) != -1)
                     {
-                        db = float.Parse(level.Substring(0, shortnum));
+                        db = float.Parse(level.Substring(0, shortnum), CultureInfo.InvariantCulture);
                         db = Mathf.Pow(10.0f, db / 20.0f);
                         sound.Level(db);
                     }
@@ -3434,7 +3442,7 @@ public class tvmlengine : MonoBehaviour {
                     }
                     else
                     {
-                        float.TryParse(level, out db);
+                        float.TryParse(level, NumberStyles.Float, CultureInfo.InvariantCulture, out db);
                         sound.Level(db);
                     }
                 }

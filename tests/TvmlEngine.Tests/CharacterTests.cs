@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -65,6 +66,28 @@ public class CharacterTests
 		Assert.Null(bob.getBone(E_NODE.Tongue));
 		Assert.Equal(0.5f, (float)bob.model.bobmaryparam["walk_stride"]);
 		Assert.Equal(0.081f, (float)bob.model.bobmaryparam["walk_raise"]);
+	}
+
+	[Fact]
+	public void AModelLoadsWithItsPropertiesAfterAFailedLoadInAnyCultureAndPastABadValue()
+	{
+		string dir = Directory.CreateTempSubdirectory().FullName;
+		File.Copy(Data + "/bob.unity3d", dir + "/bob.unity3d");
+		File.WriteAllText(dir + "/bob.xml", File.ReadAllText(Data + "/bob.xml").Replace("</Bobmary>", "<item name=\"walk_raise\">high</item></Bobmary>"));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			Stage s = new Stage("character: openmodel(model=nobody, filename=nobody)\n" + Cast, dir);
+			s.RunToEnd();
+			Assert.True(tvmlengine.characterdb.getStatusAddModel());
+			TCharacter bob = Character("BOB");
+			Assert.Equal("head", bob.getBone(E_NODE.Head).name);
+			Assert.Equal(0.5f, (float)bob.model.bobmaryparam["walk_stride"]);
+			Assert.Equal(0.081f, (float)bob.model.bobmaryparam["walk_raise"]);
+			Assert.Contains("high", s.Engine.getErrorMessage());
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

@@ -80,7 +80,7 @@ public class DrawingTests
 	public void CaptionOfATalkIsLaidOutOutlinedAndGoesAfterItsTime()
 	{
 		Stage s = new Stage("character: openmodel(model=bob, filename=bob)\ncharacter: casting(name=BOB, model=bob)\n"
-			+ "direct: setcaption(displaytime=3, color=#ffff00, fontsize=8%, y=-30%, border=on, borderwidth=2)\n"
+			+ "direct: setcaption(displaytime=2.9, color=#ffff00, fontsize=8%, y=-30%, border=on, borderwidth=2)\n"
 			+ "character: talk(name=BOB, text=\"Hello there, this is a rather long caption line that should wrap across the screen width\")\n"
 			+ "direct: wait(time=4)\ncharacter: talk(name=BOB, text=Again)\ndirect: wait(time=0.5)\ndirect: setcaption(switch=off)\n", CharacterTests.Data);
 		s.Run(1.0f);

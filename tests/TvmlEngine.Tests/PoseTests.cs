@@ -1,4 +1,7 @@
 using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -109,5 +112,25 @@ public class PoseTests
 		Assert.Equal(0, db.getMotiondata(id, ref md, 5.0f, 0, 3, false));
 		Assert.Equal(-40f, md.node[(int)E_NODE.RightShoulder].rz, 3);
 		Assert.Equal(0.2f, md.node[(int)E_NODE.Hips].mx, 3);
+	}
+
+	[Fact]
+	public void OpenmocapAgainReadsALongerFileAndReturnsTheMotionsIdInAnyCulture()
+	{
+		Stage s = new Stage(Open, CharacterTests.Data);
+		s.RunToEnd();
+		string[] lines = File.ReadAllLines(CharacterTests.Data + "/pose/walk.bvh");
+		string longer = Path.GetTempFileName();
+		File.WriteAllLines(longer, lines.Select(l => l.Replace("Frames: 4", "Frames: 8")).Concat(lines.SkipWhile(l => !l.StartsWith("Frame Time")).Skip(1)));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			TMocap db = tvmlengine.mocapdb;
+			Assert.Equal(1, db.Openmocap("m2", longer));
+			Assert.Equal(0, db.Openmocap("m1", longer));
+			Assert.Equal(0.8f, db.getTotaltime(0, 0, -1), 3);
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }

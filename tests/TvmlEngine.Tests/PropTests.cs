@@ -27,6 +27,9 @@ public class PropTests
 		Assert.Contains("cup [active] pos=(0.50, 1.00, 0.00) rot=(0.00, 45.00, 0.00) scale=(2.00, 2.00, 2.00)", Host.DumpScene());
 		Assert.Contains("MeshRenderer disabled", Host.DumpScene());
 		Assert.Equal("", stage.Engine.getErrorMessage());
+		stage.Engine.playScriptNoReset("prop: openmodel(name=cup, filename=cup)\n");
+		stage.RunToEnd();
+		Assert.Equal("", stage.Engine.getErrorMessage());
 		stage.Engine.playScriptNoReset("prop: delete(name=cup)\n");
 		stage.RunToEnd();
 		Assert.Null(Prop("cup"));

@@ -132,6 +132,11 @@ public class SequencerTests
 
 		e.interruptScriptThenIdling("direct: wait(time=0.2)\n");
 		Assert.InRange(s.RunToEnd(), 0.15f, 0.4f);
+
+		e.playScriptNoReset(Waits);
+		e.interruptScriptThenIdling("direct: wait(time=0.2)\n");
+		e.interruptScript("direct: wait(time=0.1)\n");
+		Assert.InRange(s.RunToEnd(), 0.3f, 1.0f);
 	}
 
 	[Fact]

@@ -692,7 +692,7 @@ public class TCharacterDB : MonoBehaviour
         else
         {
             // On failure or error a bare model is built, with no bobmary parameters or expression
-            // data; it still gets registered in addModel_.
+            // data; addModel_ registers it only if its model loaded.
             tempmodel = new ModelDB();
             tempmodel.bonename = new Hashtable();
         }
@@ -717,14 +717,17 @@ public class TCharacterDB : MonoBehaviour
         tempmodel.name = model;
         tempmodel.prefab = tempModelObject;
 
-        // Registered whether or not loading succeeded, and duplicate names are not rejected, so
-        // getModelByname returns the earlier entry.
-        modeldb.Add(tempmodel);
+        // Registered only when the model loaded, so a failed name can be opened again; duplicate
+        // names are not rejected, so getModelByname returns the earlier entry.
+        if (tempModelObject != null)
+        {
+            modeldb.Add(tempmodel);
+            nummodel++;
+        }
 
         // Once loading ends, getStatusAddModel reports whether a model came.
         loadWait = false;
         loadStatus = tempModelObject != null;
-        nummodel++;
     }
 
     //外部アセットからキャラクターを登録

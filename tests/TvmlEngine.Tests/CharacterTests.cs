@@ -69,7 +69,7 @@ public class CharacterTests
 	}
 
 	[Fact]
-	public void AModelLoadsWithItsPropertiesAfterAFailedLoadInAnyCultureAndPastABadValue()
+	public void AModelLoadsWithItsPropertiesAfterAFailedLoadOfItsNameInAnyCultureAndPastABadValue()
 	{
 		string dir = Directory.CreateTempSubdirectory().FullName;
 		File.Copy(Data + "/bob.unity3d", dir + "/bob.unity3d");
@@ -77,7 +77,7 @@ public class CharacterTests
 		CultureInfo culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		try {
-			Stage s = new Stage("character: openmodel(model=nobody, filename=nobody)\n" + Cast, dir);
+			Stage s = new Stage("character: openmodel(model=bob, filename=nobody)\n" + Cast, dir);
 			s.RunToEnd();
 			Assert.True(tvmlengine.characterdb.getStatusAddModel());
 			TCharacter bob = Character("BOB");

@@ -7,7 +7,7 @@ public partial class TTS : MonoBehaviour
 	private TFILE_TYPE filetype;
 
 	/// <summary>
-	/// Load failures leave the clip null, and the clip.frequency read then throws before playback.
+	/// Load failures leave the clip null, and PlayFile then ends without playing.
 	/// </summary>
 	public IEnumerator PlayFile(string Filename)
 	{
@@ -31,6 +31,12 @@ public partial class TTS : MonoBehaviour
 			break;
 		}
 
+		if (GetComponent<AudioSource>().clip == null)
+		{
+			TalkFilePreparing = false;
+			run_thread = false;
+			yield break;
+		}
 		wc = Mathf.Acos((-0.5f + 2.0f * AdjustVoiceLPF - 0.5f * AdjustVoiceLPF * AdjustVoiceLPF) / AdjustVoiceLPF);
 		Sampling_Rate = GetComponent<AudioSource>().clip.frequency;
 		lipsyncLevel = lipsyncLevel_Talkfile;
@@ -48,8 +54,7 @@ public partial class TTS : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Gives up after 10 s of frame time and passes null to Result; an invalid path never calls
-	/// Result.
+	/// Gives up after 10 s of frame time and passes null to Result, as it does for an invalid path.
 	/// </summary>
 	IEnumerator LoadAudio(string Path, System.Action<AudioClip> Result)
 	{
@@ -69,17 +74,23 @@ public partial class TTS : MonoBehaviour
 			{
 				TError.Log(this.gameObject, string.Format("DownLoadError : \r\n{0}", www.error));
 				Result(null);
+				www.Dispose();
 				yield break;
 			}
 
 			Result(www.audioClip);
+			www.Dispose();
+		}
+		else
+		{
+			Result(null);
 		}
 	}
 	bool CheckValidFile(string filepath)
 	{
-		// Assumes a three-letter extension; a path ending less than three characters after the
-		// last dot throws.
-		string extension = filepath.Substring(filepath.LastIndexOf(".") + 1, 3);
+		// Up to three letters after the last dot.
+		int dot = filepath.LastIndexOf(".") + 1;
+		string extension = filepath.Substring(dot, System.Math.Min(3, filepath.Length - dot));
 		RuntimePlatform platform = Application.platform;
 		if (!(extension == "wav" || extension == "ogg" || extension == "mp3"))
 		{

@@ -83,7 +83,16 @@ public class SpeechTests
 		Assert.Contains("DownLoadError", s.Engine.getErrorMessage());
 	}
 
-	static void WriteTone(string path, float seconds)
+	[Fact]
+	public void ATalkfileOfAnUnknownFormatIsReportedAndTheNextTalkStillEnds()
+	{
+		Stage s = new Stage(CharacterTests.Cast + "character: setvoice(name=BOB, voicetype=NoTTS)\n"
+			+ "character: talkfile(name=BOB, filename=/nowhere/hello.wa, wait=yes)\ncharacter: talk(name=BOB, " + Hello + ", wait=yes)\n", CharacterTests.Data);
+		Assert.InRange(s.RunToEnd(20), 1.5f, 3.5f);
+		Assert.Contains("Unexpected file format", s.Engine.getErrorMessage());
+	}
+
+	internal static void WriteTone(string path, float seconds)
 	{
 		int rate = 8000, n = (int)(rate * seconds);
 		using (BinaryWriter w = new BinaryWriter(File.Create(path))) {

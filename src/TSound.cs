@@ -79,8 +79,8 @@ public class TSound : MonoBehaviour {
 	//album
 	public void Play(float From, float To, float Repeat){
 		// playStatus turns true before the coroutine has loaded the clip.
-		StartCoroutine(PlayAudio( From,  To,  Repeat));
 		playStatus=true;
+		StartCoroutine(PlayAudio( From,  To,  Repeat));
 	}
 
 	//playWait
@@ -154,9 +154,9 @@ public class TSound : MonoBehaviour {
 
 
 	 /// <summary>
-	 /// Fades over timer seconds on a dB scale. When fading down to at or below -30 dB (about
-	 /// 0.0316 linear), the first 60% of the time moves in dB toward -30 dB and the last 40% moves
-	 /// linearly to the target, so a target of 0 is reached without a log of zero.
+	 /// Fades over timer seconds on a dB scale, or linearly from silence. When fading down to at or
+	 /// below -30 dB (about 0.0316 linear), the first 60% of the time moves in dB toward -30 dB and
+	 /// the last 40% moves linearly to the target, so a target of 0 is reached without a log of zero.
 	 /// </summary>
 	 public IEnumerator fadeaudio(float level , float timer)
      {
@@ -197,6 +197,9 @@ public class TSound : MonoBehaviour {
 				}else{
 					AudioObject.GetComponent<AudioSource>().volume =  Mathf.Lerp(translevel, end , (i- (float)THRE)/(1.0f - (float)THRE)  );		//ラストで0
 				}
+			}else if(start <= 0){
+				// From silence the dB scale has no start (log of 0), so the fade is linear.
+				AudioObject.GetComponent<AudioSource>().volume =  Mathf.Lerp(start, end, i);
 			}else{	//通常フェード変化の場合
 		   		//dBだけ
 	            dlevel = Mathf.Lerp( dstart , dend , i );											// 経過時間に応じて音声のボリュームを変更
@@ -206,10 +209,11 @@ public class TSound : MonoBehaviour {
 			// i is the fraction of the fade done, advanced by frame time over fade length.
 			i += step * Time.deltaTime;				                                            // 経過時間に経過時間をプラスする
             
-            yield return new WaitForSeconds( step * Time.deltaTime );
+            yield return null;
             
         } 
 
+			AudioObject.GetComponent<AudioSource>().volume = end;
 			fadeStatus = false;
     }
 	
@@ -263,14 +267,16 @@ public class TSound : MonoBehaviour {
 			if(Repeat == 0){
 				Infiniterepeater = true;
 			}else{
-				this.Repeat = Repeat;
+				Infiniterepeater = false;
 			}
+			this.Repeat = Repeat;
 			
 			AudioObject.GetComponent<AudioSource>().time = From;
 			AudioObject.GetComponent<AudioSource>().Play();
 			IsPlaying = true;
 			ForcedToStop = false;
 		}else{
+			playStatus = false;
 			Debug.Log("Audio Object is null");
 		}
 	}
@@ -284,9 +290,7 @@ public class TSound : MonoBehaviour {
 	}
 	
 	private void SoundRepeater(){
-		if(From <= 0){ 
-			AudioObject.GetComponent<AudioSource>().time = 0;
-		}  
+		AudioObject.GetComponent<AudioSource>().time = From;
 		// Repeat counts total plays: Repeat 3 replays twice after the first pass.
 		if(Repeat >1 && !ForcedToStop){
 			AudioObject.GetComponent<AudioSource>().Play();
@@ -317,9 +321,11 @@ public class TSound : MonoBehaviour {
     	if (!www.isDone || !string.IsNullOrEmpty (www.error)) {
        	 	Debug.LogError("Load Failed");
         	Result (null);
+			www.Dispose();
       	  	yield break;
     	}
     	Result(www.GetAudioClip (false));
+		www.Dispose();
 	}
 	
 	private void LoadFromResource(){

@@ -50,6 +50,7 @@ public class TSoundDB : MonoBehaviour {
 		for(int i = 0 ; i < AudioServer.Count ; i++){
 			if(AudioServer[i].Name == Name){
 				DestroyImmediate(AudioServer[i].AudioObject);
+				DestroyImmediate(AudioServer[i]);
 				// Removing inside the forward loop skips the entry right after each removal, so
 				// two adjacent duplicates leave one behind.
 				AudioServer.RemoveAt(i);
@@ -61,8 +62,8 @@ public class TSoundDB : MonoBehaviour {
 		if(AudioServer == null)return;
 		foreach(TSound obj in AudioServer){
 			obj.Stop();
-			// Only the audio object is destroyed; the TSound component stays on the generator.
 			DestroyImmediate(obj.AudioObject);
+			DestroyImmediate(obj);
 		}
 		AudioServer.Clear();
 	}
@@ -73,6 +74,7 @@ public class TSoundDB : MonoBehaviour {
 			if(AudioServer[i].Name == name){
 				AudioServer[i].Stop();
 				DestroyImmediate(AudioServer[i].AudioObject);
+				DestroyImmediate(AudioServer[i]);
 				AudioServer.RemoveAt(i);
 			}
 		}

@@ -239,7 +239,7 @@ public partial class TTS : MonoBehaviour {
 			if( ret != 0 )
 			{
 				string strMes = string.Format( "[error] TtsSetText {0}", ret.ToString() );
-				TError.Log( this.gameObject, string.Format("テキスト生成処理に失敗しました。") );
+				TError.Log( this.gameObject, string.Format("テキスト生成処理に失敗しました。{0}", strMes) );
 			}
 			else
 			{
@@ -439,22 +439,23 @@ public partial class TTS : MonoBehaviour {
 				calpis_tt++;
 				if ( calpis_tt == calpis_num ){calpis_tt = 0;}
 
-				// Bubble sort of the five rates so the middle entry is their median, which ignores
-				// single-frame spikes.
+				// Bubble sort of a copy of the five rates, keeping the ring in order, so the middle
+				// entry is their median, which ignores single-frame spikes.
+				int[] sorted = (int[])calpis_st.Clone();
 				for( int s=0; s<( calpis_num-1); s++ )
 				{
 					for( int t=( calpis_num-1); t>s; t-- )
 					{
-						if( calpis_st[t] < calpis_st[t-1] )
+						if( sorted[t] < sorted[t-1] )
 						{
-							int sow = calpis_st[t];
-							calpis_st[t] = calpis_st[t-1];
-							calpis_st[t-1] = sow;
+							int sow = sorted[t];
+							sorted[t] = sorted[t-1];
+							sorted[t-1] = sow;
 						}
 					}
 				}
 
-				int sokuhyo = calpis_st[ (int)(calpis_num/2) ];
+				int sokuhyo = sorted[ (int)(calpis_num/2) ];
 				if( 0 == sokuhyo )
 				{
 					sokuhyo = 1;
@@ -591,11 +592,11 @@ public partial class TTS : MonoBehaviour {
 				counter++;
 			}
 			MouthIsOpening = false;
-			// Resetting the timer to speed, which is zero or negative, starts the next cycle after
-			// a delay of up to 1 s.
+			// Resetting the timer to the speed clamped to 0..1 less 1, which is zero or negative,
+			// starts the next cycle after a delay of up to 1 s.
 			if (counter <= Textlength)
 			{
-				timer = speed;//リプシンクは0.5[s]ごとにおこなわれていた。
+				timer = Mathf.Clamp01(speed) - 1;//リプシンクは0.5[s]ごとにおこなわれていた。
 							  //これが真だったら、（しゃべっている分）リプシンクを実行する
 							  //しゃべっている分は、文字列/2 [s]である（おそらく）
 							  //しゃべっているタイミングは、speedによる遅れ（おそらく）で1+speedであった
@@ -681,7 +682,8 @@ public partial class TTS : MonoBehaviour {
 		}
 		counter = 0;
 
-		// Speed is clamped to 0..1, so speed becomes -1..0 and pushes the timer back by up to 1 s.
+		// Speed is clamped to 0..1, so the timer starts at -1..0, up to 1 s back; the speed field
+		// keeps the value setParam gave.
 		if (Speed > 1)//speedが1より大きいときは1にする
 		{
 			Speed = 1;
@@ -691,9 +693,7 @@ public partial class TTS : MonoBehaviour {
 			Speed = 0;
 		}
 
-		speed = Speed - 1;//元々の男げ～る式で遅れていた分を引く
-
-		timer = speed;
+		timer = Speed - 1;//元々の男げ～る式で遅れていた分を引く
 
 		//リプシンクが動いているならtrue
 		NoTTSIsPlaying = true;

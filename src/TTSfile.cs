@@ -7,7 +7,7 @@ public partial class TTS : MonoBehaviour
 	private TFILE_TYPE filetype;
 
 	/// <summary>
-	/// Load failures leave the clip null, and PlayFile then ends without playing.
+	/// Load failures leave the clip null, and PlayFile then logs it and ends without playing.
 	/// </summary>
 	public IEnumerator PlayFile(string Filename)
 	{
@@ -33,6 +33,7 @@ public partial class TTS : MonoBehaviour
 
 		if (GetComponent<AudioSource>().clip == null)
 		{
+			TError.Log(this.gameObject, string.Format("Can not load {0}", Filename));
 			TalkFilePreparing = false;
 			run_thread = false;
 			yield break;

@@ -204,12 +204,8 @@ public class TCharacterDB : MonoBehaviour
     public bool getStatusAddModel()
     {
         // True while a model loads, so a waiting script holds until the load is over; then true
-        // only if it succeeded. A loader error code of 1 turns the status to failure.
-        if (!loadWait && m_loadModels.CheckLoadmodelerror() == 1)
-        {
-            loadStatus = false;
-        }
-
+        // only if it succeeded (addModel_ sets it from the model it got, which a loader error
+        // leaves null).
         return loadStatus;
     }
 

@@ -1705,21 +1705,18 @@ public class tvmlengine : MonoBehaviour {
                     }
                     else {
                         TCharacter tc  = characterdb.getCharacterByname(lookTargetname);
-                        TCharacter tc0 = tc;
                         if (tc != null) {
-                            tc_look.Look(tc0, Speed, Type, Track, m_SkipScript);
+                            tc_look.Look(tc, Speed, Type, Track, m_SkipScript);
                         }
                         else {
                             TProp p    = propdb.getPropByname(lookTargetname);
-                            TProp p0   = p;
                             if (p != null) {
-                                tc_look.Look(p0, Speed, Type, Track, m_SkipScript);
+                                tc_look.Look(p, Speed, Type, Track, m_SkipScript);
                             }
                             else {
                                 TCamera c  = cameradb.getCameraByname(lookTargetname);
-                                TCamera c0 = c;
                                 if (c != null) {
-                                    tc_look.Look(c0, Speed, Type, Track, m_SkipScript);
+                                    tc_look.Look(c, Speed, Type, Track, m_SkipScript);
                                 }
                             }
                         }

@@ -1765,17 +1765,17 @@ public class tvmlengine : MonoBehaviour {
                 {
                     // For each walk option, a pis of 0 marks it as given in the script. The flag
                     // tells Walk whether to use the value instead of its own default.
-                    bool Rstride_     = (((int)stride.pis==0)?false:true);
-                    bool Rraise_      = (((int)raise.pis==0)?false:true);
-                    bool Rupdown_     = (((int)updown.pis==0)?false:true);
-                    bool Rbodyswing_  = (((int)bodyswing.pis==0)?false:true);
-                    bool Rarmswing_   = (((int)armswing.pis==0)?false:true);
-                    bool Rheadswing_  = (((int)headswing.pis==0)?false:true);
-                    bool Rwaistlevel_ = (((int)waistlevel.pis==0)?false:true);
+                    bool Rstride_     = stride.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rraise_      = raise.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rupdown_     = updown.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rbodyswing_  = bodyswing.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rarmswing_   = armswing.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rheadswing_  = headswing.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rwaistlevel_ = waistlevel.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
                     if (tc != null) {
                         // When step is given, the character walks that many steps. Otherwise it
                         // walks to x, y, z.
-                        if ((int)step.pis == 0) {
+                        if (step.pis==E_PARSER_PARAMETER_IS.EPPI_SCRIPT) {
                             tc.Walk((int)Step,Speed,Stride,Raise,Updown,Bodyswing,Armswing,Headswing,Waistlevel,m_SkipScript,Rstride_,Rraise_,Rupdown_,Rbodyswing_,Rarmswing_,Rheadswing_,Rwaistlevel_);
                         } else {
                             tc.Walk(X,Y,Z,Speed,Stride,Raise,Updown,Bodyswing,Armswing,Headswing,Waistlevel,m_SkipScript,Rstride_,Rraise_,Rupdown_,Rbodyswing_,Rarmswing_,Rheadswing_,Rwaistlevel_);
@@ -1821,12 +1821,12 @@ public class tvmlengine : MonoBehaviour {
 				TCharacter tc = characterdb.getCharacterByname( characterName );
 				if (tc != null)
                 {
-                    bool Rraise_      = (((int)raise.pis==0)?false:true);
-                    bool Rupdown_     = (((int)updown.pis==0)?false:true);
-                    bool Rbodyswing_  = (((int)bodyswing.pis==0)?false:true);
-                    bool Rarmswing_   = (((int)armswing.pis==0)?false:true);
-                    bool Rheadswing_  = (((int)headswing.pis==0)?false:true);
-                    bool Rwaistlevel_ = (((int)waistlevel.pis==0)?false:true);
+                    bool Rraise_      = raise.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rupdown_     = updown.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rbodyswing_  = bodyswing.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rarmswing_   = armswing.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rheadswing_  = headswing.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+                    bool Rwaistlevel_ = waistlevel.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
                     if (tc != null) {
                         tc.Step(X,Y,Z,Speed,Raise,Type,Updown,Bodyswing,Armswing,Headswing,Waistlevel,m_SkipScript,Rraise_,Rupdown_,Rbodyswing_,Rarmswing_,Rheadswing_,Rwaistlevel_);
                     }
@@ -1872,8 +1872,8 @@ public class tvmlengine : MonoBehaviour {
 				
 				TCharacter tc = characterdb.getCharacterByname( characterName );
 				if (tc != null) {
-					bool Rhiplevel_    = (((int)hiplevel.pis==0)?false:true);
-					bool Rhipposition_ = (((int)hipposition.pis==0)?false:true);
+					bool Rhiplevel_    = hiplevel.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
+					bool Rhipposition_ = hipposition.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
 					tc.Sit(Speed,Hiplevel,Hipposition,m_SkipScript,Rhiplevel_,Rhipposition_);
 					tc.setSitAsync( doit.wait );
 				}
@@ -2693,7 +2693,7 @@ public class tvmlengine : MonoBehaviour {
 					if( speed_<0 ) { speed_=1.0f; }
 					// A pis of 0 means a target was named, and the camera revolves around that
 					// character or prop. Otherwise it revolves around the point x, y, z.
-					if( (int)target.pis==0 ) {
+					if( target.pis==E_PARSER_PARAMETER_IS.EPPI_SCRIPT ) {
 						string targetName = target.cval;
 						object target_;
 						E_CAMERA_TARGET ectTarget = E_CAMERA_TARGET.ECT_CHARACTER;

@@ -1,5 +1,5 @@
 /// <summary>
-/// Where a parameter's value came from. The engine tests (int)pis==0 for "given in the script".
+/// Where a parameter's value came from: EPPI_SCRIPT, given in the script; EPPI_SYSTEM, a default.
 /// </summary>
 public enum E_PARSER_PARAMETER_IS
 {

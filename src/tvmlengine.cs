@@ -1141,37 +1141,37 @@ public class tvmlengine : MonoBehaviour {
             }
         }
 
-        foreach (TSound sou in sounddb.AudioServer)
+        foreach (TSound sound in sounddb.AudioServer)
         {
-            if (sou.getPlayAsync())
+            if (sound.getPlayAsync())
             {
-                if (sou.getStatusPlay())
+                if (sound.getStatusPlay())
                 {
                     switchWaitingFlag |= 0x01;
                 }
             }
 
-            if (sou.getFadeAsync())
+            if (sound.getFadeAsync())
             {
-                if (sou.getStatusFade())
+                if (sound.getStatusFade())
                 {
                     switchWaitingFlag |= 0x01;
                 }
             }
         }
 
-        foreach (TDrawing dew in drawingdb.DrawingServer)
+        foreach (TDrawing drawing in drawingdb.DrawingServer)
         {
-            if (dew.getMoveAsync())
+            if (drawing.getMoveAsync())
             {
-                if (dew.getStatusMove())
+                if (drawing.getStatusMove())
                 {
                     switchWaitingFlag |= 0x01;
                 }
             }
 
             // This check does not depend on any wait flag.
-            if (!dew.GetStatusTexture() && dew.Type == DRAWING_TYPE.SETIMAGE)
+            if (!drawing.GetStatusTexture() && drawing.Type == DRAWING_TYPE.SETIMAGE)
             {
                 switchWaitingFlag |= 0x01;
             }
@@ -3524,9 +3524,9 @@ public class tvmlengine : MonoBehaviour {
 				string name = NameP.cval;
 				Parameter switchP = getParameter( doit, "switch" );
 				string dispswitch = switchP.cval;
-                TDrawing sound = drawingdb.Search(name);
-                if (sound != null) {
-                    sound.Display(dispswitch);
+                TDrawing drawing = drawingdb.Search(name);
+                if (drawing != null) {
+                    drawing.Display(dispswitch);
                 }
             }
             if( doit.commandname=="move" ) {
@@ -3539,27 +3539,27 @@ public class tvmlengine : MonoBehaviour {
 				Parameter speedP = getParameter( doit, "speed" );
 				float speed = speedP.fval;
 				bool wait = doit.wait;
-                TDrawing sound = drawingdb.Search(name);
-				if( sound != null && sound.Name == name ) {
-					sound.Move(x,y, speed, m_SkipScript);
-					sound.setMoveAsync( wait );
+                TDrawing drawing = drawingdb.Search(name);
+				if( drawing != null && drawing.Name == name ) {
+					drawing.Move(x,y, speed, m_SkipScript);
+					drawing.setMoveAsync( wait );
 					if( m_SkipScript ) { drawingdb.LayoutAll(); }
 				}
             } if( doit.commandname=="wait_move" ) {
                                 if( m_SkipScript ) { return; }
 				Parameter NameP = getParameter( doit, "name" );
 				string name = NameP.cval;
-                TDrawing sound = drawingdb.Search(name);
-                if (sound != null) {
-                    sound.setMoveAsync(true);
+                TDrawing drawing = drawingdb.Search(name);
+                if (drawing != null) {
+                    drawing.setMoveAsync(true);
                 }
             }
             if( doit.commandname=="stop" ) {
 				Parameter NameP = getParameter( doit, "name" );
 				string name = NameP.cval;
-                TDrawing sound = drawingdb.Search(name);
-				if( sound != null && sound.Name == name ) {
-					sound.Stop();
+                TDrawing drawing = drawingdb.Search(name);
+				if( drawing != null && drawing.Name == name ) {
+					drawing.Stop();
 				}
             } 
             if( doit.commandname=="fade" ) {
@@ -3570,26 +3570,26 @@ public class tvmlengine : MonoBehaviour {
 				Parameter speedP = getParameter( doit, "speed" );
 				float speed = speedP.fval;
 				bool wait = doit.wait;
-                TDrawing sound = drawingdb.Search(name);
-                if (sound != null) {
-                    sound.Fade(transparent, speed, m_SkipScript);
-                    sound.setFadeAsync(false);
+                TDrawing drawing = drawingdb.Search(name);
+                if (drawing != null) {
+                    drawing.Fade(transparent, speed, m_SkipScript);
+                    drawing.setFadeAsync(false);
                     if( m_SkipScript ) { drawingdb.LayoutAll(); }
                 }
             } if( doit.commandname=="wait_fade" ) {
                                 if( m_SkipScript ) { return; }
 				Parameter NameP = getParameter( doit, "name" );
 				string name = NameP.cval;
-                TDrawing sound = drawingdb.Search(name);
-                if (sound != null) {
-                    sound.setFadeAsync(false);
+                TDrawing drawing = drawingdb.Search(name);
+                if (drawing != null) {
+                    drawing.setFadeAsync(false);
                 }
             }
             if( doit.commandname=="delete" ) {
 				Parameter NameP = getParameter( doit, "name" );
 				string name = NameP.cval;
-                TDrawing sound = drawingdb.Search(name);
-                if (sound != null)
+                TDrawing drawing = drawingdb.Search(name);
+                if (drawing != null)
                 {
                     drawingdb.Delete(name);
                 }

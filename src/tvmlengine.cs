@@ -802,7 +802,6 @@ public class tvmlengine : MonoBehaviour {
 	private bool waiting()
     {
         int switchWaitingFlag = 0;
-        bool ret = false;
 
         // A pending step-forward wins over everything else, and is used up by this one check.
         if (flagstepforward)
@@ -1182,16 +1181,7 @@ public class tvmlengine : MonoBehaviour {
             switchWaitingFlag |= 0x01;
         }
 
-        if (switchWaitingFlag == 0)
-        {
-            ret = false;
-        }
-        else
-        {
-            ret = true;
-        }
-
-        return ret;
+        return switchWaitingFlag != 0;
     }
 
     /// <summary>
@@ -2727,16 +2717,16 @@ public class tvmlengine : MonoBehaviour {
 				string camName = camera.cval;
 				Parameter orth = getParameter( doit, "mode");
 				string orthString = orth.cval ;
-				Parameter textsize = getParameter( doit, "size");
+				Parameter size = getParameter( doit, "size");
 				Parameter nearClipPlane = getParameter( doit, "nearClipPlane");
 				Parameter farClipPlane = getParameter( doit, "farClipPlane");
-				float size = textsize.fval;
+				float Size = size.fval;
 				float NearClipPlane = nearClipPlane.fval;
 				float FarClipPlane = farClipPlane.fval;
 				
 				TCamera c = cameradb.getCameraByname( camName );
 				if( c!=null ) {
-					c.EditCamera( orthString, size, NearClipPlane, FarClipPlane );
+					c.EditCamera( orthString, Size, NearClipPlane, FarClipPlane );
 				}
 			}
 			if( doit.commandname == "autoswitching" ) {
@@ -3363,7 +3353,7 @@ public class tvmlengine : MonoBehaviour {
                 {
                     // The level accepts "on" (1.0), "off" (0.0), a decibel value such as "-6dB",
                     // "bg", or a plain linear gain.
-                    int shortnum = 0;
+                    int unitIndex = 0;
                     sound.setFadeAsync(wait);
                     if (level == "on")
                     {
@@ -3373,16 +3363,16 @@ public class tvmlengine : MonoBehaviour {
                     {
                         sound.Fade(0.0f, fadespeed);
                     }
-                    else if ((shortnum = level.IndexOf("dB")) != -1)
+                    else if ((unitIndex = level.IndexOf("dB")) != -1)
                     {
                         // Converts decibels to a linear gain, 10^(dB/20). For example, "-6dB"
                         // gives about 0.501 and "0dB" gives 1.0. float.Parse throws if the text
                         // before "dB" is not a number.
-                        db = float.Parse(level.Substring(0, shortnum), CultureInfo.InvariantCulture);
+                        db = float.Parse(level.Substring(0, unitIndex), CultureInfo.InvariantCulture);
                         db = Mathf.Pow(10.0f, db / 20.0f);
                         sound.Fade(db, fadespeed);
                     }
-                    else if ((shortnum = level.IndexOf("bg")) != -1)
+                    else if ((unitIndex = level.IndexOf("bg")) != -1)
                     {
                         // "bg" is a fixed background level of 10^-0.5, about 0.316, which is -10
                         // dB.
@@ -3417,7 +3407,7 @@ public class tvmlengine : MonoBehaviour {
                 TSound sound = sounddb.Search(audiid);
                 if (sound != null)
                 {
-                    int shortnum = 0;
+                    int unitIndex = 0;
                     if (level == "on")
                     {
                         sound.Level(1.0f);
@@ -3426,13 +3416,13 @@ public class tvmlengine : MonoBehaviour {
                     {
                         sound.Level(0.0f);
                     }
-                    else if ((shortnum = level.IndexOf("dB")) != -1)
+                    else if ((unitIndex = level.IndexOf("dB")) != -1)
                     {
-                        db = float.Parse(level.Substring(0, shortnum), CultureInfo.InvariantCulture);
+                        db = float.Parse(level.Substring(0, unitIndex), CultureInfo.InvariantCulture);
                         db = Mathf.Pow(10.0f, db / 20.0f);
                         sound.Level(db);
                     }
-                    else if ((shortnum = level.IndexOf("bg")) != -1)
+                    else if ((unitIndex = level.IndexOf("bg")) != -1)
                     {
                         db = Mathf.Pow(10.0f, -0.5f);
                         sound.Level(db);

@@ -112,7 +112,6 @@ public class TSetDB : MonoBehaviour {
 
 		//-----for layer process----//
 		if(LayerMask.LayerToName(0) != _layername){
-		 	int newLayer =  LayerMask.NameToLayer(_layername);
 			setinstance[numset].SetLayerName(_layername);
 	        } 
 		//------------------------//

@@ -45,9 +45,9 @@ public class TMath : MonoBehaviour {
 
 	public static void setTranslationMatrix (ref Matrix4x4 m,float X,float Y,float Z) 
 	{
-		Matrix4x4 S=Matrix4x4.identity;
-		setTranslation(ref S,new Vector3(X,Y,Z));
-		m*=S;
+		Matrix4x4 T=Matrix4x4.identity;
+		setTranslation(ref T,new Vector3(X,Y,Z));
+		m*=T;
 	}
 
 	public static void setTranslation(ref Matrix4x4 M, Vector3 translation)

@@ -259,10 +259,10 @@ public partial class TCharacter
 		float t = mocapTime - mocapPre;
 		float mt = t <= 0 ? 0 : t >= mocapPlay ? mocapTotal : (t * mocapSpeed) % mocapTotal;
 		int ret = mocapSource.getMotiondata(mocapId, ref mocapData, mt, mocapFrom, mocapTo + 1, mocapYdiff);
-		float y = mocapData.node[0].my;
+		float y = mocapData.node[(int)E_NODE.Hips].my;
 		if (ret == 0 && mocapYdiff) {
 			// getMotiondata gives the held frame's height absolute
-			y -= ((mocapDb)mocapSource.mocapdb[mocapId]).m_pData[mocapFrom].node[0].my;
+			y -= ((mocapDb)mocapSource.mocapdb[mocapId]).m_pData[mocapFrom].node[(int)E_NODE.Hips].my;
 		}
 		float wPre = mocapPre > 0 ? Mathf.Clamp01(mocapTime / mocapPre) : 1.0f;
 		float wReset = (mocapHold || t < mocapPlay) ? 0 : mocapReset > 0 ? Mathf.Clamp01((t - mocapPlay) / mocapReset) : 1.0f;
@@ -272,12 +272,12 @@ public partial class TCharacter
 				continue;
 			}
 			Node m = mocapData.node[i];
-			if (i == 0) {
+			if (e == E_NODE.Hips) {
 				m.mx = m.mx * mocapLeg * mocapXzscale;
 				m.mz = m.mz * mocapLeg * mocapXzscale;
 				m.my = (mocapYdiff ? y : y - 1.0f) * mocapLeg * mocapYscale;
 			}
-			for (int axis = 0; axis < (i == 0 ? 6 : 3); axis++) {
+			for (int axis = 0; axis < (e == E_NODE.Hips ? 6 : 3); axis++) {
 				float s = GetAxis(mocapStart[i], axis);
 				float v = s + (GetAxis(m, axis) - s) * wPre;
 				SetAxis(ref mandata.node[i], axis, v * (1.0f - wReset));

@@ -45,7 +45,7 @@ public class ParserTests
 	public void DefaultsAreMarkedAsSystemAndEveryReadParameterIsThere()
 	{
 		Doit doit = Parse("character: talk(BOB, hello, speed=2)");
-		Assert.Equal(0, (int)Get(doit, "speed").pis);
+		Assert.Equal(E_PARSER_PARAMETER_IS.EPPI_SCRIPT, Get(doit, "speed").pis);
 		Assert.Equal(E_PARSER_PARAMETER_IS.EPPI_SYSTEM, Get(doit, "pitch").pis);
 		Assert.Equal(E_PARSER_PARAMETER_IS.EPPI_SYSTEM, Get(doit, "dicid").pis);
 		Assert.Equal(1.0f, Get(doit, "lipsync").fval);

@@ -143,8 +143,7 @@ namespace UnityEngine
 		internal override void Tick(float dt) {
 			if (!m_playing || m_clip == null) return;
 			m_time += dt;
-			float len = m_clip.length;
-			if (m_time < len) return;
+			if (m_time < m_clip.length) return;
 			m_playing = false;
 			m_time = 0;
 		}

@@ -72,7 +72,7 @@ public struct ManMoveAction
 	public bool ActIsWaitingForSkpScptOff;
 	public string action;
 	public float layer;
-	public string warpmode;
+	public string wrapmode;
 	public float speed;
 	public float degree;
 }

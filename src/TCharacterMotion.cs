@@ -300,7 +300,7 @@ public partial class TCharacter
 			manmove.action.ActIsWaitingForSkpScptOff = true;
 			manmove.action.action = action;
 			manmove.action.layer = layer;
-			manmove.action.warpmode = wrapmode;
+			manmove.action.wrapmode = wrapmode;
 			manmove.action.speed = speed;
 			manmove.action.degree = degree;
 			return;

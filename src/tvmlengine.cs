@@ -1390,8 +1390,8 @@ public class tvmlengine : MonoBehaviour {
 				string act = action.cval;
 				Parameter layer = getParameter( doit, "layer" );
 				float lay = layer.fval;
-				Parameter warpmode = getParameter( doit, "wrapmode" );
-				string wrapmode = warpmode.cval;
+				Parameter wrapmodeParam = getParameter( doit, "wrapmode" );
+				string wrapmode = wrapmodeParam.cval;
 				Parameter speed = getParameter( doit, "speed" );
 				float Speed = speed.fval;
 				Parameter degree = getParameter( doit, "degree" );
@@ -3828,7 +3828,7 @@ public class tvmlengine : MonoBehaviour {
 			TCharacter ch = characterdb.getCharacterByid(i);
 			if(ch!=null) {
 				if(ch.manmove.action.ActIsWaitingForSkpScptOff==true){
-					ch.Action(ch.manmove.action.action, ch.manmove.action.layer, ch.manmove.action.warpmode,
+					ch.Action(ch.manmove.action.action, ch.manmove.action.layer, ch.manmove.action.wrapmode,
 							  ch.manmove.action.speed,  ch.manmove.action.degree, m_SkipScript);
 				}
 			}

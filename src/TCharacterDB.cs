@@ -36,12 +36,6 @@ public class TCharacterDB : MonoBehaviour
     private bool            loadStatus = false;     //キャラクター追加などの外部アセットを読み込んだ際の失敗、成功を判断
     private System.Collections.ArrayList            errors = null;
 
-    private static Dictionary<string, int> ba;
-    
-    private static Dictionary<string, int> bb;
-    
-    private static Dictionary<string, int> bc;
-    
     private string _layername = "Default";
     
     void Awake()

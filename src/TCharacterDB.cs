@@ -374,9 +374,7 @@ public class TCharacterDB : MonoBehaviour
                 XmlNodeList commandList = xmlDoc.SelectNodes("CharacterProperty/BlendShapes/item");
                 tempmodel.blendShapesIndex = new ArrayList();
                 tempmodel.blendShapesName = new ArrayList();
-                // loopCount is declared but not used; blendShapesIndex and blendShapesName stay
-                // parallel, one entry each per item.
-                int loopCount = 0;
+                // blendShapesIndex and blendShapesName stay parallel, one entry each per item.
 
                 foreach (XmlNode node in commandList)
                 {

@@ -437,7 +437,6 @@ public class TMocap : MonoBehaviour{
 	{
 		int n0;
 		int n1;
-		int m;
 		float missratio;
 		float afrom;
 		float bfrom;
@@ -450,7 +449,6 @@ public class TMocap : MonoBehaviour{
 	
 	
 		n0 =(int)missratio+from;
-		m =to;
 				
 
 
@@ -459,14 +457,14 @@ public class TMocap : MonoBehaviour{
 		float baseY = mm.m_pData[from].node[0].my;
 		float baseZ = mm.m_pData[from].node[0].mz;
 		
-		if(n0<m-1){
+		if(n0<to-1){
 			n1=n0+1;
 		}else{
 			
 
 			// Past the range end the last frame before "to" is held and 0 is returned; Y is
 			// absolute here regardless of ydiff.
-			n0=m-1;
+			n0=to-1;
 			mdat.node[0].mx =mm.m_pData[n0].node[0].mx-baseX;
 
 			mdat.node[0].my=mm.m_pData[n0].node[0].my;

@@ -215,7 +215,7 @@ public class TMocap : MonoBehaviour{
 		int jmx=0;
 		int timeexit=0;
 		int n=0;
-		int chest=0;
+		int inode=0;
 		float height_offset = 0.0f;
 		
 		
@@ -378,31 +378,31 @@ public class TMocap : MonoBehaviour{
 					// order of the hierarchy.
 					int num=0;
 					for (j=0;j<jmx;j++){
-						chest=bvhjoint[j].inode;
+						inode=bvhjoint[j].inode;
 
 						for(int i=0;i<bvhjoint[j].numchannels;i++) {
 
 
-							if(chest!=-1) {
+							if(inode!=-1) {
 
 								if(bvhjoint[j].channels[i] == 0) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].mx = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].mx = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
 								} else if(bvhjoint[j].channels[i] == 1) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].my = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].my = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
 								} else if(bvhjoint[j].channels[i] == 2) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].mz = float.Parse(tokens[num], CultureInfo.InvariantCulture)/ height_offset;
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].mz = float.Parse(tokens[num], CultureInfo.InvariantCulture)/ height_offset;
 								} else if(bvhjoint[j].channels[i] == 3) {
 									
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].rx = float.Parse(tokens[num], CultureInfo.InvariantCulture);
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].rx = float.Parse(tokens[num], CultureInfo.InvariantCulture);
 								} else if(bvhjoint[j].channels[i] == 4) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].ry = float.Parse(tokens[num], CultureInfo.InvariantCulture);
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].ry = float.Parse(tokens[num], CultureInfo.InvariantCulture);
 								} else if(bvhjoint[j].channels[i] == 5) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].rz = float.Parse(tokens[num], CultureInfo.InvariantCulture);
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].rz = float.Parse(tokens[num], CultureInfo.InvariantCulture);
 								}
 								
 							}

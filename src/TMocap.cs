@@ -137,21 +137,21 @@ public class TMocap : MonoBehaviour{
 		int num = 0;
 		
 		//-------fill in header
-		string boveFilePath =  Application.dataPath + "/Resources/"+filename;
-		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { boveFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
-		string Bove;
-		if (System.IO.File.Exists(boveFilePath)) {
-			Bove = System.IO.File.ReadAllText(boveFilePath);//　bovファイル読み込み
+		string bvhFilePath =  Application.dataPath + "/Resources/"+filename;
+		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { bvhFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
+		string Bvh;
+		if (System.IO.File.Exists(bvhFilePath)) {
+			Bvh = System.IO.File.ReadAllText(bvhFilePath);//　bvhファイル読み込み
 		}
 		else {
-			TextAsset LogDataAsset = Resources.Load(filename) as TextAsset;//　bovファイル読み込み
+			TextAsset LogDataAsset = Resources.Load(filename) as TextAsset;//　bvhファイル読み込み
 			if (LogDataAsset == null) {
 				return -1; //fail
 			}
-			Bove = LogDataAsset.text;
+			Bvh = LogDataAsset.text;
 		}
 		
-		string[] LogLines = Bove.Split('\n');//Lineは行の情報
+		string[] LogLines = Bvh.Split('\n');//Lineは行の情報
 		string work;
 
 
@@ -189,23 +189,23 @@ public class TMocap : MonoBehaviour{
 	//bvhファイル用
 	public int addData(int id, string filename)
 	{
-		string boveFilePath =  Application.dataPath + "/Resources/"+filename;
-		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { boveFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
-		string Bove;
-		if (System.IO.File.Exists(boveFilePath)) {
-			Bove = System.IO.File.ReadAllText(boveFilePath);//　bovファイル読み込み
+		string bvhFilePath =  Application.dataPath + "/Resources/"+filename;
+		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { bvhFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
+		string Bvh;
+		if (System.IO.File.Exists(bvhFilePath)) {
+			Bvh = System.IO.File.ReadAllText(bvhFilePath);//　bvhファイル読み込み
 		}
 		else {
-			TextAsset LogDataAsset = Resources.Load(filename) as TextAsset;//　bovファイル読み込み
+			TextAsset LogDataAsset = Resources.Load(filename) as TextAsset;//　bvhファイル読み込み
 			if (LogDataAsset == null) {
 				return -1; //fail
 			}
-			Bove = LogDataAsset.text;
+			Bvh = LogDataAsset.text;
 		}
 		
 
 		// Blank lines and CR characters are dropped, so every line is content.
-		string[] LogLines = Bove.Split(new char[]{'\n','\r'}, System.StringSplitOptions.RemoveEmptyEntries);//Lineは行の情報
+		string[] LogLines = Bvh.Split(new char[]{'\n','\r'}, System.StringSplitOptions.RemoveEmptyEntries);//Lineは行の情報
 		
 		string work;
 		string[] tokens;

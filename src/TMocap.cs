@@ -211,7 +211,7 @@ public class TMocap : MonoBehaviour{
 		string[] tokens;
 	
 		int j=0;
-		int w=0;
+		int section=0;
 		int jmx=0;
 		int timeexit=0;
 		int n=0;
@@ -222,14 +222,14 @@ public class TMocap : MonoBehaviour{
 		foreach (string linestr in LogLines) {
 			work =linestr;
 			if (work.IndexOf("HIERARCHY") != -1){
-				w=1;
+				section=1;
 			}
 			if (work.IndexOf("MOTION") != -1){
-				w=2;
+				section=2;
 			}
 			
 			//まずは、構造を記録
-			if (w==1){
+			if (section==1){
 				if (work.IndexOf("ROOT") != -1){
 					work =work.Substring(work.IndexOf("ROOT"));
 					work.Trim();
@@ -299,7 +299,7 @@ public class TMocap : MonoBehaviour{
 				
 				
 				//ジョイントの登録番号をセットしておく
-				if (w==2){
+				if (section==2){
 				
 				// This runs once, on the MOTION line: it fixes the joint count and maps joint
 				// names to node slots; unknown names get -1 and their values are skipped.
@@ -348,10 +348,10 @@ public class TMocap : MonoBehaviour{
 					}
 					
 				}	
-				w=3;
+				section=3;
 			}else
 			//モーションを記録
-			if (w==3){
+			if (section==3){
 				
 				if (work.IndexOf("Frames:") != -1){
 					//Frames:を消す

@@ -137,21 +137,21 @@ public class TMocap : MonoBehaviour{
 		int num = 0;
 		
 		//-------fill in header
-		string boveFilePath =  Application.dataPath + "/Resources/"+filename;
-		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { boveFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
-		string Bove;
-		if (System.IO.File.Exists(boveFilePath)) {
-			Bove = System.IO.File.ReadAllText(boveFilePath);//　bovファイル読み込み
+		string bvhFilePath =  Application.dataPath + "/Resources/"+filename;
+		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { bvhFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
+		string Bvh;
+		if (System.IO.File.Exists(bvhFilePath)) {
+			Bvh = System.IO.File.ReadAllText(bvhFilePath);//　bvhファイル読み込み
 		}
 		else {
-			TextAsset LogDataAsset = Resources.Load(filename) as TextAsset;//　bovファイル読み込み
+			TextAsset LogDataAsset = Resources.Load(filename) as TextAsset;//　bvhファイル読み込み
 			if (LogDataAsset == null) {
 				return -1; //fail
 			}
-			Bove = LogDataAsset.text;
+			Bvh = LogDataAsset.text;
 		}
 		
-		string[] LogLines = Bove.Split('\n');//Lineは行の情報
+		string[] LogLines = Bvh.Split('\n');//Lineは行の情報
 		string work;
 
 
@@ -189,47 +189,47 @@ public class TMocap : MonoBehaviour{
 	//bvhファイル用
 	public int addData(int id, string filename)
 	{
-		string boveFilePath =  Application.dataPath + "/Resources/"+filename;
-		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { boveFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
-		string Bove;
-		if (System.IO.File.Exists(boveFilePath)) {
-			Bove = System.IO.File.ReadAllText(boveFilePath);//　bovファイル読み込み
+		string bvhFilePath =  Application.dataPath + "/Resources/"+filename;
+		if (!string.IsNullOrEmpty(TFilePath.datasearchpath) && File.Exists(Path.Combine(TFilePath.datasearchpath, filename))) { bvhFilePath = Path.Combine(TFilePath.datasearchpath, filename); }
+		string Bvh;
+		if (System.IO.File.Exists(bvhFilePath)) {
+			Bvh = System.IO.File.ReadAllText(bvhFilePath);//　bvhファイル読み込み
 		}
 		else {
-			TextAsset LogDataAsset = Resources.Load(filename) as TextAsset;//　bovファイル読み込み
+			TextAsset LogDataAsset = Resources.Load(filename) as TextAsset;//　bvhファイル読み込み
 			if (LogDataAsset == null) {
 				return -1; //fail
 			}
-			Bove = LogDataAsset.text;
+			Bvh = LogDataAsset.text;
 		}
 		
 
 		// Blank lines and CR characters are dropped, so every line is content.
-		string[] LogLines = Bove.Split(new char[]{'\n','\r'}, System.StringSplitOptions.RemoveEmptyEntries);//Lineは行の情報
+		string[] LogLines = Bvh.Split(new char[]{'\n','\r'}, System.StringSplitOptions.RemoveEmptyEntries);//Lineは行の情報
 		
 		string work;
 		string[] tokens;
 	
 		int j=0;
-		int w=0;
+		int section=0;
 		int jmx=0;
 		int timeexit=0;
 		int n=0;
-		int chest=0;
+		int inode=0;
 		float height_offset = 0.0f;
 		
 		
 		foreach (string linestr in LogLines) {
 			work =linestr;
 			if (work.IndexOf("HIERARCHY") != -1){
-				w=1;
+				section=1;
 			}
 			if (work.IndexOf("MOTION") != -1){
-				w=2;
+				section=2;
 			}
 			
 			//まずは、構造を記録
-			if (w==1){
+			if (section==1){
 				if (work.IndexOf("ROOT") != -1){
 					work =work.Substring(work.IndexOf("ROOT"));
 					work.Trim();
@@ -299,7 +299,7 @@ public class TMocap : MonoBehaviour{
 				
 				
 				//ジョイントの登録番号をセットしておく
-				if (w==2){
+				if (section==2){
 				
 				// This runs once, on the MOTION line: it fixes the joint count and maps joint
 				// names to node slots; unknown names get -1 and their values are skipped.
@@ -310,48 +310,48 @@ public class TMocap : MonoBehaviour{
 					bvhjoint[j].inode=-1;	
 					
 					if (bvhjoint[j].name == "Hips") {
-						bvhjoint[j].inode = 0;
+						bvhjoint[j].inode = (int)E_NODE.Hips;
 					} else if (bvhjoint[j].name == "LeftHip") {
-						bvhjoint[j].inode = 11;
+						bvhjoint[j].inode = (int)E_NODE.LeftHip;
 					} else if (bvhjoint[j].name == "LeftKnee") {
-						bvhjoint[j].inode = 12;
+						bvhjoint[j].inode = (int)E_NODE.LeftKnee;
 					} else if (bvhjoint[j].name == "LeftAnkle") {
-						bvhjoint[j].inode = 13;
+						bvhjoint[j].inode = (int)E_NODE.LeftAnkle;
 					} else if (bvhjoint[j].name == "RightHip") {
-						bvhjoint[j].inode = 15;
+						bvhjoint[j].inode = (int)E_NODE.RightHip;
 					} else if (bvhjoint[j].name == "RightKnee") {
-						bvhjoint[j].inode = 16;
+						bvhjoint[j].inode = (int)E_NODE.RightKnee;
 					} else if (bvhjoint[j].name == "RightAnkle") {
-						bvhjoint[j].inode = 17;
+						bvhjoint[j].inode = (int)E_NODE.RightAnkle;
 					} else if (bvhjoint[j].name == "Chest") {
-						bvhjoint[j].inode = 2;
+						bvhjoint[j].inode = (int)E_NODE.Chest;
 					} else if (bvhjoint[j].name == "LeftCollar") {
-						bvhjoint[j].inode = 3;
+						bvhjoint[j].inode = (int)E_NODE.LeftCollar;
 					} else if (bvhjoint[j].name == "LeftShoulder") {
-						bvhjoint[j].inode = 4;
+						bvhjoint[j].inode = (int)E_NODE.LeftShoulder;
 					} else if (bvhjoint[j].name == "LeftElbow") {
-						bvhjoint[j].inode = 5;
+						bvhjoint[j].inode = (int)E_NODE.LeftElbow;
 					} else if (bvhjoint[j].name == "LeftWrist") {
-						bvhjoint[j].inode = 6;
+						bvhjoint[j].inode = (int)E_NODE.LeftWrist;
 					} else if (bvhjoint[j].name == "RightCollar") {
-						bvhjoint[j].inode = 7;
+						bvhjoint[j].inode = (int)E_NODE.RightCollar;
 					} else if (bvhjoint[j].name == "RightShoulder") {
-						bvhjoint[j].inode = 8;
+						bvhjoint[j].inode = (int)E_NODE.RightShoulder;
 					} else if (bvhjoint[j].name == "RightElbow") {
-						bvhjoint[j].inode = 9;
+						bvhjoint[j].inode = (int)E_NODE.RightElbow;
 					} else if (bvhjoint[j].name == "RightWrist") {
-						bvhjoint[j].inode = 10;
+						bvhjoint[j].inode = (int)E_NODE.RightWrist;
 					} else if (bvhjoint[j].name == "Neck") {
-						bvhjoint[j].inode = 20;
+						bvhjoint[j].inode = (int)E_NODE.Neck;
 					} else if (bvhjoint[j].name == "Head") {
-						bvhjoint[j].inode = 21;
+						bvhjoint[j].inode = (int)E_NODE.Head;
 					}
 					
 				}	
-				w=3;
+				section=3;
 			}else
 			//モーションを記録
-			if (w==3){
+			if (section==3){
 				
 				if (work.IndexOf("Frames:") != -1){
 					//Frames:を消す
@@ -378,31 +378,31 @@ public class TMocap : MonoBehaviour{
 					// order of the hierarchy.
 					int num=0;
 					for (j=0;j<jmx;j++){
-						chest=bvhjoint[j].inode;
+						inode=bvhjoint[j].inode;
 
 						for(int i=0;i<bvhjoint[j].numchannels;i++) {
 
 
-							if(chest!=-1) {
+							if(inode!=-1) {
 
 								if(bvhjoint[j].channels[i] == 0) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].mx = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].mx = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
 								} else if(bvhjoint[j].channels[i] == 1) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].my = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].my = float.Parse(tokens[num], CultureInfo.InvariantCulture)/height_offset;
 								} else if(bvhjoint[j].channels[i] == 2) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].mz = float.Parse(tokens[num], CultureInfo.InvariantCulture)/ height_offset;
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].mz = float.Parse(tokens[num], CultureInfo.InvariantCulture)/ height_offset;
 								} else if(bvhjoint[j].channels[i] == 3) {
 									
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].rx = float.Parse(tokens[num], CultureInfo.InvariantCulture);
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].rx = float.Parse(tokens[num], CultureInfo.InvariantCulture);
 								} else if(bvhjoint[j].channels[i] == 4) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].ry = float.Parse(tokens[num], CultureInfo.InvariantCulture);
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].ry = float.Parse(tokens[num], CultureInfo.InvariantCulture);
 								} else if(bvhjoint[j].channels[i] == 5) {
 
-									((mocapDb)mocapdb[id]).m_pData[n].node[chest].rz = float.Parse(tokens[num], CultureInfo.InvariantCulture);
+									((mocapDb)mocapdb[id]).m_pData[n].node[inode].rz = float.Parse(tokens[num], CultureInfo.InvariantCulture);
 								}
 								
 							}
@@ -437,7 +437,6 @@ public class TMocap : MonoBehaviour{
 	{
 		int n0;
 		int n1;
-		int m;
 		float missratio;
 		float afrom;
 		float bfrom;
@@ -450,7 +449,6 @@ public class TMocap : MonoBehaviour{
 	
 	
 		n0 =(int)missratio+from;
-		m =to;
 				
 
 
@@ -459,14 +457,14 @@ public class TMocap : MonoBehaviour{
 		float baseY = mm.m_pData[from].node[0].my;
 		float baseZ = mm.m_pData[from].node[0].mz;
 		
-		if(n0<m-1){
+		if(n0<to-1){
 			n1=n0+1;
 		}else{
 			
 
 			// Past the range end the last frame before "to" is held and 0 is returned; Y is
 			// absolute here regardless of ydiff.
-			n0=m-1;
+			n0=to-1;
 			mdat.node[0].mx =mm.m_pData[n0].node[0].mx-baseX;
 
 			mdat.node[0].my=mm.m_pData[n0].node[0].my;

@@ -37,7 +37,7 @@ public partial class TTS : MonoBehaviour {
 	/// components exist.
 	/// </summary>
 	private static bool m_bInit = false;
-	private IntPtr m_pVoice = new IntPtr( 0 );
+	private IntPtr m_pVoice = IntPtr.Zero;
 
 	//generalValueforLipsync
 	private float[] samples;

@@ -268,7 +268,7 @@ public partial class TTS : MonoBehaviour {
 				TtsGetSoundFormat(m_pVoice, out Sampling_Rate, out pcm_format, out channels);
 				// Anything shorter than 0.2 s of samples, e.g. 4410 bytes at 22050 Hz, counts as a
 				// failed synthesis.
-				if((float)m_data_size > Sampling_Rate * 0.2f)
+				if(m_data_size > Sampling_Rate * 0.2f)
 				{
 					// Rounds an odd byte count up to whole 16-bit samples; the extra byte stays
 					// zero.
@@ -396,7 +396,7 @@ public partial class TTS : MonoBehaviour {
 		for (int index = 0; index < bytes.Length; index += 2 )	//channels * (bitsPerSample / 8)
 		{	
 			intVal = (short)((bytes[index] & 0xff) | (bytes[index + 1] << 8)); 
-			floatArr[count] = (float)intVal / 32767.0f;
+			floatArr[count] = intVal / 32767.0f;
 			count ++;
 		}
 		return floatArr;
@@ -455,7 +455,7 @@ public partial class TTS : MonoBehaviour {
 					}
 				}
 
-				int sokuhyo = sorted[ (int)(calpis_num/2) ];
+				int sokuhyo = sorted[ calpis_num/2 ];
 				if( 0 == sokuhyo )
 				{
 					sokuhyo = 1;
@@ -530,7 +530,7 @@ public partial class TTS : MonoBehaviour {
 					audioLevel = fOutSum;
 					// Scales the 60 fps cutoff to the measured rate, e.g. at 30 fps Wc doubles so
 					// the mouth responds as fast in seconds.
-					float Wc = wc * (60.0f / (float)sokuhyo);
+					float Wc = wc * (60.0f / sokuhyo);
 
 					float tmp1 = Mathf.Cos( Wc );
 					// Pole of a one-pole filter with cutoff Wc; the 0.999 cap keeps the filter

@@ -283,10 +283,9 @@ public partial class TTS : MonoBehaviour {
 					speechClip = AudioClip.Create( "speech", fdata_size, channels, Sampling_Rate, false, false );
 					byte[] data = new byte[m_data_size];
 					ret = TtsGetData( m_pVoice, data );
-					float[] f_data = new float[fdata_size];
 					// The clip length and SetData count both come from this byte-to-sample
 					// conversion.
-					f_data = bytesToFloats(data);
+					float[] f_data = bytesToFloats(data);
 
 					speechClip.SetData( f_data, 0 );
 					GetComponent<AudioSource>().clip = speechClip;

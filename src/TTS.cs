@@ -406,7 +406,6 @@ public partial class TTS : MonoBehaviour {
 	/// </summary>
 	public int GetLipsync()
 	{
-		int ret = -1;
 		if( m_bInit )
 		{
 			if (NoTTS && !GetComponent<AudioSource>().isPlaying)//NoTTSの時で音声が流れていなかったら
@@ -564,7 +563,7 @@ public partial class TTS : MonoBehaviour {
 				if ( tobi >= butunum ){tobi = 0;}
 			}
 		}
-		return ret;
+		return -1;
 	}
 
 	/// <summary>

@@ -530,14 +530,14 @@ public partial class TTS : MonoBehaviour {
 					// the mouth responds as fast in seconds.
 					float Wc = wc * (60.0f / sokuhyo);
 
-					float tmp1 = Mathf.Cos( Wc );
+					float cosWc = Mathf.Cos( Wc );
 					// Pole of a one-pole filter with cutoff Wc; the 0.999 cap keeps the filter
 					// from holding its state forever.
-					float tmp2 = 2.0f - tmp1 - Mathf.Sqrt( ( tmp1 - 1.0f ) * ( tmp1 - 3.0f ) );
+					float loPass = 2.0f - cosWc - Mathf.Sqrt( ( cosWc - 1.0f ) * ( cosWc - 3.0f ) );
 
-					if( tmp2 >= 0.999f )
+					if( loPass >= 0.999f )
 					{
-						tmp2 = 0.999f;
+						loPass = 0.999f;
 					}
 
 					if( audioLevel > 1.0f )
@@ -545,9 +545,9 @@ public partial class TTS : MonoBehaviour {
 						audioLevel = 1.0f;
 					}
 					audioLevel = audioLevel * AdjustVoiceLevel;
-                    audioLevel = audioLevel + (tmp2 * PreaudioLevel);
+                    audioLevel = audioLevel + (loPass * PreaudioLevel);
                     PreaudioLevel = audioLevel;
-                    audioLevel = audioLevel * (1.0f - tmp2);
+                    audioLevel = audioLevel * (1.0f - loPass);
 					audioLevel = audioLevel * lipsyncLevel;
 					if( audioLevel > 1.0f )
 					{

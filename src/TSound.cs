@@ -195,7 +195,7 @@ public class TSound : MonoBehaviour {
 	            	dlevel = Mathf.Lerp( dstart , THREDB , i );											// 経過時間に応じて音声のボリュームを変更
 	            	AudioObject.GetComponent<AudioSource>().volume =  Mathf.Pow(10.0f, dlevel / 20.0f);							// ボリュームを元に戻した物をセットする
 				}else{
-					AudioObject.GetComponent<AudioSource>().volume =  Mathf.Lerp(translevel, end , (i- (float)THRE)/(1.0f - (float)THRE)  );		//ラストで0
+					AudioObject.GetComponent<AudioSource>().volume =  Mathf.Lerp(translevel, end , (i- THRE)/(1.0f - THRE)  );		//ラストで0
 				}
 			}else if(start <= 0){
 				// From silence the dB scale has no start (log of 0), so the fade is linear.

@@ -100,6 +100,7 @@ public partial class TTS : MonoBehaviour
 				// seterにはtextが入っていて、getterでロードした時にパスにtextを代入
 				return true; // text-to-speech支援
 			}
+			else
 			{
 				TError.Log(this.gameObject, string.Format("Unexpected file format {0}.Correct Format is Wav, Ogg(Mac/Win), mp3(Mobile)", filepath));
 				return false;

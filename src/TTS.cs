@@ -37,7 +37,7 @@ public partial class TTS : MonoBehaviour {
 	/// components exist.
 	/// </summary>
 	private static bool m_bInit = false;
-	private IntPtr m_pVoice = new IntPtr( 0 );
+	private IntPtr m_pVoice = IntPtr.Zero;
 
 	//generalValueforLipsync
 	private float[] samples;
@@ -268,7 +268,7 @@ public partial class TTS : MonoBehaviour {
 				TtsGetSoundFormat(m_pVoice, out Sampling_Rate, out pcm_format, out channels);
 				// Anything shorter than 0.2 s of samples, e.g. 4410 bytes at 22050 Hz, counts as a
 				// failed synthesis.
-				if((float)m_data_size > Sampling_Rate * 0.2f)
+				if(m_data_size > Sampling_Rate * 0.2f)
 				{
 					// Rounds an odd byte count up to whole 16-bit samples; the extra byte stays
 					// zero.
@@ -283,10 +283,9 @@ public partial class TTS : MonoBehaviour {
 					speechClip = AudioClip.Create( "speech", fdata_size, channels, Sampling_Rate, false, false );
 					byte[] data = new byte[m_data_size];
 					ret = TtsGetData( m_pVoice, data );
-					float[] f_data = new float[fdata_size];
 					// The clip length and SetData count both come from this byte-to-sample
 					// conversion.
-					f_data = bytesToFloats(data);
+					float[] f_data = bytesToFloats(data);
 
 					speechClip.SetData( f_data, 0 );
 					GetComponent<AudioSource>().clip = speechClip;
@@ -396,7 +395,7 @@ public partial class TTS : MonoBehaviour {
 		for (int index = 0; index < bytes.Length; index += 2 )	//channels * (bitsPerSample / 8)
 		{	
 			intVal = (short)((bytes[index] & 0xff) | (bytes[index + 1] << 8)); 
-			floatArr[count] = (float)intVal / 32767.0f;
+			floatArr[count] = intVal / 32767.0f;
 			count ++;
 		}
 		return floatArr;
@@ -407,7 +406,6 @@ public partial class TTS : MonoBehaviour {
 	/// </summary>
 	public int GetLipsync()
 	{
-		int ret = -1;
 		if( m_bInit )
 		{
 			if (NoTTS && !GetComponent<AudioSource>().isPlaying)//NoTTSの時で音声が流れていなかったら
@@ -455,7 +453,7 @@ public partial class TTS : MonoBehaviour {
 					}
 				}
 
-				int sokuhyo = sorted[ (int)(calpis_num/2) ];
+				int sokuhyo = sorted[ calpis_num/2 ];
 				if( 0 == sokuhyo )
 				{
 					sokuhyo = 1;
@@ -530,16 +528,16 @@ public partial class TTS : MonoBehaviour {
 					audioLevel = fOutSum;
 					// Scales the 60 fps cutoff to the measured rate, e.g. at 30 fps Wc doubles so
 					// the mouth responds as fast in seconds.
-					float Wc = wc * (60.0f / (float)sokuhyo);
+					float Wc = wc * (60.0f / sokuhyo);
 
-					float tmp1 = Mathf.Cos( Wc );
+					float cosWc = Mathf.Cos( Wc );
 					// Pole of a one-pole filter with cutoff Wc; the 0.999 cap keeps the filter
 					// from holding its state forever.
-					float tmp2 = 2.0f - tmp1 - Mathf.Sqrt( ( tmp1 - 1.0f ) * ( tmp1 - 3.0f ) );
+					float loPass = 2.0f - cosWc - Mathf.Sqrt( ( cosWc - 1.0f ) * ( cosWc - 3.0f ) );
 
-					if( tmp2 >= 0.999f )
+					if( loPass >= 0.999f )
 					{
-						tmp2 = 0.999f;
+						loPass = 0.999f;
 					}
 
 					if( audioLevel > 1.0f )
@@ -547,9 +545,9 @@ public partial class TTS : MonoBehaviour {
 						audioLevel = 1.0f;
 					}
 					audioLevel = audioLevel * AdjustVoiceLevel;
-                    audioLevel = audioLevel + (tmp2 * PreaudioLevel);
+                    audioLevel = audioLevel + (loPass * PreaudioLevel);
                     PreaudioLevel = audioLevel;
-                    audioLevel = audioLevel * (1.0f - tmp2);
+                    audioLevel = audioLevel * (1.0f - loPass);
 					audioLevel = audioLevel * lipsyncLevel;
 					if( audioLevel > 1.0f )
 					{
@@ -565,7 +563,7 @@ public partial class TTS : MonoBehaviour {
 				if ( tobi >= butunum ){tobi = 0;}
 			}
 		}
-		return ret;
+		return -1;
 	}
 
 	/// <summary>

@@ -1753,7 +1753,7 @@ public class tvmlengine : MonoBehaviour {
 				TCharacter tc = characterdb.getCharacterByname( characterName );
 				if (tc != null)
                 {
-                    // For each walk option, a pis of 0 marks it as given in the script. The flag
+                    // For each walk option, a pis of EPPI_SCRIPT marks it as given in the script. The flag
                     // tells Walk whether to use the value instead of its own default.
                     bool Rstride_     = stride.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
                     bool Rraise_      = raise.pis!=E_PARSER_PARAMETER_IS.EPPI_SCRIPT;
@@ -2681,7 +2681,7 @@ public class tvmlengine : MonoBehaviour {
 				}
 				if( tcam!=null ) {
 					if( speed_<0 ) { speed_=1.0f; }
-					// A pis of 0 means a target was named, and the camera revolves around that
+					// A pis of EPPI_SCRIPT means a target was named, and the camera revolves around that
 					// character or prop. Otherwise it revolves around the point x, y, z.
 					if( target.pis==E_PARSER_PARAMETER_IS.EPPI_SCRIPT ) {
 						string targetName = target.cval;
